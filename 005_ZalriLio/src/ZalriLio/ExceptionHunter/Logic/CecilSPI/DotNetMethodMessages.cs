@@ -1,0 +1,51 @@
+namespace ZalriLio.ExceptionHunter.Logic.CecilSPI {
+    using System.CodeDom.Compiler;
+    using System.ComponentModel;
+    using System.Diagnostics;
+    using System.Reflection;
+    using System.Resources;
+
+    [DebuggerNonUserCode, GeneratedCode("System.Resources.Tools.StronglyTypedResourceBuilder", "2.0.0.0")]
+    internal class DotNetMethodMessages {
+
+        private static ResourceManager resourceMan;
+        private static System.Globalization.CultureInfo resourceCulture;
+
+        internal DotNetMethodMessages() {
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        internal static ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    ResourceManager temp = new ResourceManager("ZalriLio.ExceptionHunter.Logic.CecilSPI.DotNetMethodMessages", typeof(DotNetMethodMessages).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        internal static System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+        }
+
+        internal static void SetCulture(System.Globalization.CultureInfo value) {
+            resourceCulture = value;
+        }
+
+        internal static string Err_NullMethod {
+            get {
+                return ResourceManager.GetString("Err_NullMethod", resourceCulture);
+            }
+        }
+
+        internal static string NullSessionMessage {
+            get {
+                return ResourceManager.GetString("Err_NullSession", resourceCulture);
+            }
+        }
+    }
+}

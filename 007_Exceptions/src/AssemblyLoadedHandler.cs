@@ -1,0 +1,3 @@
+using ZalriLio.Exceptions.Engine;
+
+internal delegate void AssemblyLoadedHandler (object o, IAssembly loadedAssembly);

@@ -1,0 +1,3 @@
+internal interface IAssemblyNameMapper {
+    string AssemblyForAssembly (string fullName);
+}

@@ -1,0 +1,3 @@
+internal interface IDerivedFrom<T> {
+    T DerivesFrom { get; }
+}

@@ -1,0 +1,5 @@
+internal interface IMethodImplementation {
+    ICodeSequence Sequence { get; }
+    
+    bool HasImplementation { get; }
+}

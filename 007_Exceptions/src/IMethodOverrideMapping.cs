@@ -1,0 +1,4 @@
+internal interface IMethodOverrideMapping {
+    IMethodReference InterfaceMethod { get; }
+    IMethodReference ConcreteMethod { get; }
+}

@@ -1,0 +1,5 @@
+using ZalriLio.Exceptions.Code.Interfaces;
+
+internal interface IProxyMethod : IMethodReference, IDescribedObject {
+    IType ProxyType { get; }
+}

@@ -1,0 +1,3 @@
+internal interface ISymbolTokenHolder {
+    uint? SymbolToken { get; }
+}

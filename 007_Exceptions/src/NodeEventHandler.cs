@@ -1,0 +1,1 @@
+internal delegate void NodeEventHandler (object o, ResultEventArgs e);

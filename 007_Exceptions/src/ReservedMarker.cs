@@ -1,0 +1,6 @@
+internal sealed class ReservedMarker
+{
+	public ReservedMarker()
+	{
+	}
+}

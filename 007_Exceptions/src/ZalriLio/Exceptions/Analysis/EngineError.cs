@@ -1,0 +1,6 @@
+namespace ZalriLio.Exceptions.Analysis {
+    public enum EngineError {
+        UnexpectedException,
+        CouldNotAnalyseMethod,
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalriLio.Exceptions.Analysis {
+    public enum EngineWarning {
+        FilterAfterFunctionCall,
+        UnboundReference,
+        NoMethodImplementationLoaded,
+        NoMethodImplementationLoadedGeneric,
+        UnknownTargetForInitObj,
+    }
+}

@@ -1,0 +1,5 @@
+namespace ZalriLio.Exceptions.Analysis {
+    public interface IError : IMessage {
+        EngineError ErrorType { get; }
+    }
+}

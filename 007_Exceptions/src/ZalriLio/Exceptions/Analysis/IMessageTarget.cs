@@ -1,0 +1,7 @@
+namespace ZalriLio.Exceptions.Analysis
+{
+	public interface IMessageTarget
+	{
+		void AddMessage( IMessage message );
+	}
+}

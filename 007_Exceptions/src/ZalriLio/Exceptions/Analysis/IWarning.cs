@@ -1,0 +1,7 @@
+namespace ZalriLio.Exceptions.Analysis
+{
+	public interface IWarning : IMessage
+	{
+		EngineWarning WarningType {get;}
+	}
+}

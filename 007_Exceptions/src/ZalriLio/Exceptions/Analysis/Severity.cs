@@ -1,0 +1,10 @@
+namespace ZalriLio.Exceptions.Analysis
+{
+	public enum Severity
+	{
+		Unknown,
+		Information,
+		Warning,
+		Error
+	};
+}

@@ -1,0 +1,8 @@
+namespace ZalriLio.Exceptions.Engine
+{
+	public interface INamespace
+	{
+		string NamespaceName { get; }
+		IAssembly Assembly { get; }
+	}
+}
