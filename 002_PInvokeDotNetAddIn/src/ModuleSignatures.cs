@@ -1,6 +1,6 @@
 /*
  * Holds one module name with its list of signatures. FilterByLanguage builds a new holder with the
- * same name, keeping each signature whose language string SearchService.ParseLanguage maps to the
+ * same name, keeping each signature whose language string SearchController.ParseLanguage maps to the
  * requested Language, or every signature for Language.All; the source holder is left unchanged.
  * Signatures returns a fresh array on every read.
  */
@@ -35,7 +35,7 @@ internal sealed class ModuleSignatures
         foreach(SignatureInfo signature in Signatures)
         {
             if(language == Language.All || 
-                SearchService.ParseLanguage(signature.Language) == language)
+                SearchController.ParseLanguage(signature.Language) == language)
             {
                 holder.AddSignature(signature);
             }

@@ -8,6 +8,7 @@ using Microsoft.Win32;
 using EnvDTE;
 using PInvokeDotNetAddIn;
 using PInvoke = PInvokeDotNetAddIn.PInvoke;
+using Language = PInvokeDotNetAddIn.Language;
 
 internal sealed class SearchController 
 {
@@ -89,7 +90,7 @@ internal sealed class SearchController
 		}
 		catch (System.Web.Services.Protocols.SoapException se) {
 			if (se.Detail != null) {
-				throw new ServiceException(se.Detail);
+				throw new PInvokeServiceException(se.Detail);
 			}
 			else {
 				throw;
@@ -114,7 +115,7 @@ internal sealed class SearchController
 					Form.SelectFirstResult();
 				}
 			}
-			catch (ServiceException ex) {
+			catch (PInvokeServiceException ex) {
 				Form.ShowStatus(ex.Message);
 			}
 			catch (Exception ex) {
@@ -152,7 +153,7 @@ internal sealed class SearchController
 		}
 		catch (System.Web.Services.Protocols.SoapException se) {
 			if (se.Detail != null) {
-				throw new ServiceException(se.Detail);
+				throw new PInvokeServiceException(se.Detail);
 			}
 			else {
 				throw;
@@ -187,7 +188,7 @@ internal sealed class SearchController
 				string alternateManagedClassURL = null;
 				foreach (ModuleSignatures m in sigs.Modules) {
 					if (summary == null || alternateManagedClass == null) {
-						foreach (PInvoke.SignatureInfo s in m.Signatures()) {
+						foreach (PInvoke.SignatureInfo s in m.Signatures) {
 							if (summary == null && s.Summary != null) {
 								summary = s.Summary;
 							}
@@ -201,7 +202,7 @@ internal sealed class SearchController
 				InsertSignatures(FilterModuleNamesByLanguage(sigs.Modules, sigs.Language), summary, alternateManagedClass, alternateManagedClassURL, sigs.Language == Language.All || sigs.Language == Language.Other);
 				Form.ChangeStatus(PInvoke.WorkerStatus.NoWorkToDo);
 			}
-			catch (ServiceException ex) {
+			catch (PInvokeServiceException ex) {
 				Form.ShowStatus(ex.Message);
 				Form.ChangeStatus(PInvoke.WorkerStatus.Error);
 			}
@@ -218,6 +219,7 @@ internal sealed class SearchController
 					             	ex.StackTrace, "PInvoke.net",
 					                MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
+				Form.ChangeStatus(PInvoke.WorkerStatus.Error);
 			}
 		}
 	}
@@ -236,7 +238,7 @@ internal sealed class SearchController
 		ArrayList a = new ArrayList();
 		foreach (ModuleSignatures mn in modules) {
 			ModuleSignatures filtered = mn.FilterByLanguage(language);
-			if (filtered.Count() > 0) {
+			if (filtered.SignatureCount > 0) {
 				a.Add(filtered);
 			}
 		}
@@ -307,7 +309,13 @@ internal sealed class SearchController
 	
 	public static void OpenUrl(string url) 
 	{
-		System.Diagnostics.Process.Start(url);
+		// Mono cannot start a URL as a process, so on Unix the desktop's opener is asked instead.
+		if (Environment.OSVersion.Platform == PlatformID.Unix) {
+			System.Diagnostics.Process.Start("xdg-open", url);
+		}
+		else {
+			System.Diagnostics.Process.Start(url);
+		}
 	}
 	
 	public static void InsertSignature(PInvoke.SignatureInfo sig)
@@ -318,7 +326,8 @@ internal sealed class SearchController
 		}
 		EnvDTE.TextDocument doc = null;
 		if (SearchController.Dte.ActiveWindow != null &&
-		    SearchController.Dte.ActiveWindow.Selection != null) {
+		    SearchController.Dte.ActiveWindow.Selection != null &&
+		    SearchController.Dte.ActiveDocument != null) {
 			doc = SearchController.Dte.ActiveDocument.Object("TextDocument") as EnvDTE.TextDocument;
 		}
 		if (doc == null || doc.Selection == null) {

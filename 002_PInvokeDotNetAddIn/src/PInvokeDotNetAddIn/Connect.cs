@@ -2,7 +2,7 @@
  * Hooks the add-in into the host IDE: on load it builds a P&Invoke.net menu on the main menu bar
  * holding two named commands, then answers the IDE's status and execute calls for them.
  * OnConnection must run first, because it stores the automation root that QueryStatus, Exec and
- * OnDisconnection read, and passes it to SearchService for later document access. Exec opens the
+ * OnDisconnection read, and passes it to SearchController for later document access. Exec opens the
  * insert form or the wiki site. QueryStatus keeps the insert command disabled while no text
  * document is active or the form is already showing. OnDisconnection deletes the commands so they
  * are registered again on the next load.
@@ -13,7 +13,7 @@ using System.Runtime.InteropServices;
 using EnvDTE;
 using System.Windows.Forms;
 using PInvokeDotNetAddIn.PInvoke;
-using Microsoft.Office.Core;
+using Microsoft.VisualStudio.CommandBars;
 using PInvokeDotNetAddIn;
 using System.Security.Principal;
 using System.Web.Services.Protocols;
@@ -39,7 +39,7 @@ namespace PInvokeDotNetAddIn
 		public void OnConnection(object application, ext_ConnectMode connectMode, object addInInst, ref Array custom)
 		{
 			_applicationObject = (_DTE)application;
-			SearchService.Automation = _applicationObject as DTE;
+			SearchController.Dte = _applicationObject as DTE;
 			CommandBar m = ((_CommandBars)_applicationObject.CommandBars)["MenuBar"];
 			// Any popup left with the same caption from an earlier load is deleted first, so a
 			// reload does not produce a second menu.
@@ -78,7 +78,7 @@ namespace PInvokeDotNetAddIn
 
 			// Insert takes the first position in the menu, and BeginGroup draws a separator above
 			// it.
-			CommandBarControl control = command.AddControl(this._commandBar, 1);
+			CommandBarControl control = (CommandBarControl)command.AddControl(this._commandBar, 1);
 			control.BeginGroup = true;
 
 			try {
@@ -92,7 +92,7 @@ namespace PInvokeDotNetAddIn
 					}
 				}
 			}
-			control = command.AddControl(this._commandBar, 2);
+			control = (CommandBarControl)command.AddControl(this._commandBar, 2);
 
 		}
 		/// <summary>Implements the OnDisconnection method of the IDTExtensibility2 interface. Receives notification that the Add-in is being unloaded.</summary>
@@ -202,7 +202,7 @@ namespace PInvokeDotNetAddIn
 					break;
 				case "GoToPinvokeSite":
 					// Opens the site through the shell's default handler for the address.
-					SearchService.OpenUrl("http://www.pinvoke.net");
+					SearchController.OpenUrl("http://www.pinvoke.net");
 					break;
 				default:
 					handled = false;

@@ -85,6 +85,16 @@ namespace PInvokeDotNetAddIn
         }
 
         /// <summary>
+        /// Mono's auto-scaling scales the inner panel again after the outer one has sized it, so it
+        /// overflowed the panel; sizing it on every layout puts it back inside.
+        /// </summary>
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            PaddedPanel_Resize(this, EventArgs.Empty);
+            base.OnLayout(levent);
+        }
+
+        /// <summary>
         /// Example: an outer size of 200 by 100 with Padding(5) gives an inner panel of 190 by 90
         /// at (5, 5).
         /// </summary>

@@ -42,7 +42,8 @@ namespace PInvokeDotNetAddIn
                 // PreferredHeight covers one line plus the borders, so adding the top of the last
                 // character fits every line; for example, a preferred height of 20 and a last
                 // character at Y 45 give 66.
-                Point p = GetPositionFromCharIndex(TextLength - 1);
+                // Mono throws for GetPositionFromCharIndex(-1), so empty text is measured at the top.
+                Point p = TextLength > 0 ? GetPositionFromCharIndex(TextLength - 1) : Point.Empty;
                 // Without this unhook, setting Height would raise Resize and run this handler
                 // again from inside itself.
                 this.Resize -= new EventHandler(ResizingRichTextBox_SelectionChanged);

@@ -5,7 +5,7 @@
  * a PaddedPanel docked at the top that holds the button on the left and the link on the right. The
  * signature constructor fills the text, stores the URL in the link's Tag and keeps the signature
  * for Insert. The alternate-API constructor shows plain text and hides Insert. Clicks go to
- * SearchService.InsertSignature and SearchService.OpenUrl.
+ * SearchController.InsertSignature and SearchController.OpenUrl.
  */
 using System;
 using System.ComponentModel;
@@ -119,13 +119,13 @@ namespace PInvokeDotNetAddIn
         {
             if(signature != null)
             {
-                SearchService.InsertSignature(signature);
+                SearchController.InsertSignature(signature);
             }
         }
 
         private void pInvokeLink_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            SearchService.OpenUrl(pinvokedotnetLink.Tag.ToString());
+            SearchController.OpenUrl(pinvokedotnetLink.Tag.ToString());
         }
 
         /// <summary>

@@ -37,6 +37,7 @@ namespace PInvokeDotNetAddIn {
         private System.ComponentModel.Container components = null;
         ResizingRichLabel m_StatusText;
         private PictureBox m_GettingSignatureAnimation;
+        private PInvoke.WorkerStatus m_Status = PInvoke.WorkerStatus.NoWorkToDo;
 
         #endregion
 
@@ -108,7 +109,8 @@ namespace PInvokeDotNetAddIn {
             m_Summary.TextChanged -= new EventHandler(m_Summary_TextChanged);
             m_Summary.Resize -= new EventHandler(m_Summary_TextChanged);
 
-            if (m_Summary.GetPositionFromCharIndex(m_Summary.Text.Length - 1).Y + m_Summary.PreferredHeight > m_Summary.Height) {
+            // Mono throws for GetPositionFromCharIndex(-1), so an empty summary is not measured.
+            if (m_Summary.Text.Length > 0 && m_Summary.GetPositionFromCharIndex(m_Summary.Text.Length - 1).Y + m_Summary.PreferredHeight > m_Summary.Height) {
                 m_Summary.ScrollBars = ScrollBars.Vertical;
             } else {
                 m_Summary.ScrollBars = ScrollBars.None;
@@ -530,7 +532,7 @@ namespace PInvokeDotNetAddIn {
             //
             int signatureNumber = 0;
             foreach (ModuleSignatures o in signatures) {
-                foreach (PInvoke.SignatureInfo signature in o.GetAllSignatures()) {
+                foreach (PInvoke.SignatureInfo signature in o.Signatures) {
                     string title = "Signature " + ++signatureNumber;
                     if (showLanguage) {
                         title += " (" + signature.Language + ")";
@@ -583,6 +585,62 @@ namespace PInvokeDotNetAddIn {
         internal void ShowStatus(string message) {
             m_StatusText.Text = message;
             SetViewState(4);
+        }
+
+        internal void ChangeStatus(PInvoke.WorkerStatus status) {
+            switch (status) {
+                case PInvoke.WorkerStatus.LookingUpSearchResults:
+                    m_SearchingAnimation.Visible = true;
+                    m_SearchingAnimation.BringToFront();
+                    break;
+                case PInvoke.WorkerStatus.LookingUpSignatures:
+                    m_GettingSignatureAnimation.Visible = true;
+                    m_GettingSignatureAnimation.BringToFront();
+                    break;
+                default:
+                    //
+                    // Signatures that have arrived are shown; a finished search or an error only stops the animations
+                    //
+                    if (status == PInvoke.WorkerStatus.NoWorkToDo && m_Status == PInvoke.WorkerStatus.LookingUpSignatures) {
+                        SetViewState(3);
+                    } else {
+                        m_SearchingAnimation.Visible = false;
+                        m_GettingSignatureAnimation.Visible = false;
+                    }
+                    break;
+            }
+            m_Status = status;
+        }
+
+        /// <summary>
+        /// 0 is the start view and 4 a status message; any other state shows the chosen function's
+        /// summary and signatures (the language combo passes its index, and its list belongs to that view).
+        /// </summary>
+        internal void SetViewState(int state) {
+            bool signatures = state != 0 && state != 4;
+            m_SearchingAnimation.Visible = false;
+            m_GettingSignatureAnimation.Visible = false;
+            m_StatusText.Visible = state == 4;
+            m_Summary.Visible = signatures;
+            m_SummaryPadding.Visible = signatures;
+            m_SignaturePanel.Visible = signatures;
+        }
+
+        /// <summary>
+        /// Runs this class's static initialization before a signature tab is built.
+        /// </summary>
+        internal static void InvokeStaticConstructor() {
+            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(InsertForm).TypeHandle);
+        }
+
+        private void m_ResultsTree_AfterSelect(object e, TreeViewEventArgs s) {
+            //
+            // Only a function node, under its module's node, has signatures
+            //
+            if (s.Node == null || s.Node.Parent == null) {
+                return;
+            }
+            SearchController.LoadSignatures(s.Node.Text, s.Node.Parent.Text, (Language)m_LanguageCombo.SelectedIndex);
         }
 
         #endregion
