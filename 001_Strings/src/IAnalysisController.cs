@@ -10,6 +10,7 @@ internal interface IAnalysisController : IDisposable
     event EventHandler Completed;
 
     bool OnExceptionThrown(Exception ex);
+    void LogMessage(LogPriority priority, string message, params object[] format);
     IEngineSession EngineSession { get; }
     int StackDepth { get; }
     void AddView(IResultsView view, System.IO.TextWriter output);

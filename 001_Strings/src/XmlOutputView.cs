@@ -49,7 +49,7 @@ internal class XmlOutputView : IResultsView
     {
         if (null != filename)
         {
-            controller.LogMessage(LogPriority.important, LogStrings.TransformingResults, filename);
+            controller.LogMessage(LogPriority.ImportantInformational, LogStrings.TransformingResults, filename);
         }
         XmlDocument document = view.XmlForResults(controller, results);
         XmlWriterSettings xmlSettings = new XmlWriterSettings();

@@ -146,7 +146,8 @@ internal sealed class XmlResultsBuilder : IXmlResultsExporter
             if (info != null)
             {
                 IDebugLocation location = info.LocationForOffset(path.Method, path.Offset);
-                if (location != null)
+                if ((location != null) &&
+                    (location.LineNumber < 16000000))
                 {
                     XmlElement locationElement = document.CreateElement("Location", ResultsNamespace);
                     locationElement.SetAttribute("filename",

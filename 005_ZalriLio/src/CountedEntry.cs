@@ -10,6 +10,11 @@ internal class CountedEntry<TKey, TValue> {
     private TValue value;
     private int count;
 
+    internal CountedEntry(TKey key, TValue value) {
+        this.key = key;
+        this.value = value;
+    }
+
     internal int Increment() {
         return count = count + 1;
     }

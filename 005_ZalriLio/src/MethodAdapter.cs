@@ -145,6 +145,9 @@ internal class MethodAdapter : IMethod {
     /// </summary>
     private void DeriveAccess() {
         this.accessFlags |= AccessFlagsHelper.GetAccessFlags((IModifiers)this._method);
+        if (this._method.IsStatic) {
+            this.accessFlags |= AccessFlags.Static;
+        }
     }
 
     /// <summary>

@@ -3,6 +3,7 @@ using C5;
 using ZalriLio.ExceptionHunter.Logic;
 using ZalriLio.ExceptionHunter.Logic.CecilSPI;
 using ZalriLio.Exceptions.Engine;
+using INamespace = ZalriLio.ExceptionHunter.Logic.INamespace;
 
 internal class MethodCache {
 

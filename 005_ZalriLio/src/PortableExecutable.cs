@@ -20,6 +20,7 @@ using ZalriLio.ExceptionHunter.Logic;
 using ZalriLio.ExceptionHunter.Logic.CecilSPI;
 using ZalriLio.Util;
 using SCG = System.Collections.Generic;
+using INamespace = ZalriLio.ExceptionHunter.Logic.INamespace;
 
 /// <summary>
 /// Status moves between Unknown, Unresolved, Invalid, OKNotLoaded and OKLoaded; each real change
@@ -59,13 +60,13 @@ internal class PortableExecutable : AssemblyBase
   {
     if (fullPathname == null)
     {
-      throw new ArgumentNullException("fullPathname", DotNetAssemblyMessages.NullPathnameError());
+      throw new ArgumentNullException("fullPathname", DotNetAssemblyMessages.NullPathnameError);
     }
     // Whitespace-only paths are rejected as well as empty ones, so SetLocation always receives
     // visible text.
     if (fullPathname.Trim().Length == 0)
     {
-      throw new ArgumentException(DotNetAssemblyMessages.EmptyPathnameError(), "fullPathname");
+      throw new ArgumentException(DotNetAssemblyMessages.EmptyPathnameError, "fullPathname");
     }
     SetLocation(fullPathname);
   }
@@ -73,7 +74,7 @@ internal class PortableExecutable : AssemblyBase
   {
     if (reference == null)
     {
-      throw new ArgumentNullException("reference", DotNetAssemblyMessages.NullAssemblyNameRefError());
+      throw new ArgumentNullException("reference", DotNetAssemblyMessages.NullAssemblyNameRefError);
     }
     anAssemblyNameReference = reference;
     // The AssemblyName is rebuilt from the reference's full name so that name, version and culture
@@ -248,14 +249,14 @@ internal class PortableExecutable : AssemblyBase
       aReferences = new ArrayList<IPortableExecutable>();
       // Cecil reads the manifest from the file; with no location there is nothing to read and the
       // status becomes Unresolved.
-      AssemblyDefinition manifest = aLocation == null ? null : Mono.Cecil.AssemblyFactory.GetAssemblyManifest(aLocation);
+      AssemblyDefinition manifest = aLocation == null ? null : ReadManifest(aLocation);
       if (manifest == null)
       {
         SetStatus(PEStatus.Unresolved);
       }
       else
       {
-        DefaultPortableExecutablesFactory factory = Session.PEFactory as DefaultPortableExecutablesFactory;
+        PortableExecutableFactory factory = Session.PEFactory as PortableExecutableFactory;
 
         // Scan each module within our primary module for references,
         // so that we create the maximum number of assembly references.
@@ -263,7 +264,7 @@ internal class PortableExecutable : AssemblyBase
         {
           foreach (AssemblyNameReference anr in module.AssemblyReferences)
           {
-            IPortableExecutable pe = factory.CreatePE(anr);
+            IPortableExecutable pe = factory.FromReference(anr);
             // The set removes duplicates found across modules by the created objects' equality,
             // and the list keeps the order of first sight.
             if (!set.Contains(pe))
@@ -273,9 +274,22 @@ internal class PortableExecutable : AssemblyBase
             }
           }
         }
+        manifest.Dispose();
       }
     }
     return aReferences;
+  }
+
+  /// <summary>
+  /// Cecil 0.11 throws where a file can't be read as an assembly; that gives null here, as the older
+  /// Cecil's manifest reader did.
+  /// </summary>
+  private static AssemblyDefinition ReadManifest(string location)
+  {
+    try { return AssemblyDefinition.ReadAssembly(location); }
+    catch (IOException) { return null; }
+    catch (BadImageFormatException) { return null; }
+    catch (UnauthorizedAccessException) { return null; }
   }
   #endregion
 
@@ -467,7 +481,8 @@ internal class PortableExecutable : AssemblyBase
       lock (aMutex)
       {
         Initialise();
-        return aNamespaces;
+        // An assembly that can't be loaded has no namespaces.
+        return aNamespaces ?? new ArrayList<INamespace>(0);
       }
     }
   }
@@ -496,8 +511,7 @@ internal class PortableExecutable : AssemblyBase
     {
       lock (aMutex)
       {
-        Initialise();
-        return aNamespaces[index];
+        return Namespaces[index];
       }
     }
   }

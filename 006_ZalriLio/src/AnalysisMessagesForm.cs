@@ -31,7 +31,7 @@ internal class AnalysisMessagesForm : Form
 	{
 		try
 		{
-			FormHelper.a(this, false);
+			UIManager.SaveSizeLocation(this, false);
 			this.m_MessageView.SetMessageList(null);
 		}
 		finally

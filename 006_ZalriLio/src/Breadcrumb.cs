@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using ZalriLio.Util;
+using ZalriLio.ExceptionHunter.UI;
 
 internal class Breadcrumb : UserControl
 {
@@ -63,11 +64,11 @@ internal class Breadcrumb : UserControl
     {
         if (enabled)
         {
-            SharedTimer.GetInstance().Elapsed += mTimerHandler;
+            SharedTimer.Instance.Elapsed += mTimerHandler;
         }
         else
         {
-            SharedTimer.GetInstance().Elapsed -= mTimerHandler;
+            SharedTimer.Instance.Elapsed -= mTimerHandler;
         }
     }
 
@@ -265,7 +266,7 @@ internal class Breadcrumb : UserControl
     {
         comboBox.SelectedItem = value;
         DropdownItem wrapper = value as DropdownItem;
-        comboBox.EditValue = wrapper == null ? value : wrapper.GetValue();
+        comboBox.EditValue = wrapper == null ? value : wrapper.SelectedName;
         ResizeAll();
     }
 
@@ -557,7 +558,7 @@ internal class Breadcrumb : UserControl
     private void HighlightCombobox()
     {
         comboBox.BorderStyle = BorderStyles.Simple;
-        comboBox.BackColor = ColorUtil.Adjust(SystemColors.Window, Color.Transparent, 1, 3);
+        comboBox.BackColor = ColorUtils.DeriveColor(SystemColors.Window, Color.Transparent, 1, 3);
     }
 
     private void OnCbMouseEnter(object sender, EventArgs e)
@@ -631,7 +632,7 @@ internal class Breadcrumb : UserControl
             DropdownItem wrapper = selectedItem as DropdownItem;
             if (wrapper != null)
             {
-                comboBox.EditValue = wrapper.GetValue();
+                comboBox.EditValue = wrapper.SelectedName;
             }
             ResizeAll();
             FireSelectionChangedEvent(selectedItem);
@@ -715,12 +716,12 @@ internal class Breadcrumb : UserControl
 
         // left side reflection
 
-        Color reflection = ColorUtil.Adjust(rightColor, ColorUtil.GetLightness(rightColor), 8, 1);
+        Color reflection = ColorUtils.DeriveColor(rightColor, ColorUtils.Darkness(rightColor), 8, 1);
 
         using (Brush gradientReflectionBrush = new LinearGradientBrush(
                                                    new Rectangle(0, height/2 - 1, width, height/2),
                                                    reflection,
-                                                   ColorUtil.Adjust(reflection, leftColor, 5, 3),
+                                                   ColorUtils.DeriveColor(reflection, leftColor, 5, 3),
                                                    LinearGradientMode.Vertical))
         {
             Point[] leftPoints2 =
@@ -778,12 +779,12 @@ internal class Breadcrumb : UserControl
 
         // right side reflection
 
-        Color reflection = ColorUtil.Adjust(rightColor, ColorUtil.GetLightness(rightColor), 8, 1);
+        Color reflection = ColorUtils.DeriveColor(rightColor, ColorUtils.Darkness(rightColor), 8, 1);
 
         using (Brush gradientReflectionBrush = new LinearGradientBrush(
                                                    new Rectangle(0, height/2 - 1, width, height/2),
                                                    reflection,
-                                                   ColorUtil.Adjust(reflection, leftColor, 5, 3),
+                                                   ColorUtils.DeriveColor(reflection, leftColor, 5, 3),
                                                    LinearGradientMode.Vertical))
         {
             Point[] rightPoints2 =

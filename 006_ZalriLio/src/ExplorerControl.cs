@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using log4net;
 using ZalriLio.ExceptionHunter.Logic;
+using ZalriLio.ExceptionHunter.UI;
 using ZalriLio.Util;
 using MethodInvoker=System.Windows.Forms.MethodInvoker;
 using Engine = ZalriLio.Exceptions.Engine;
@@ -418,8 +419,8 @@ internal class ExplorerControl : XtraUserControl
         {
             bool originalLoadingVal = m_IsLoading;
             m_IsLoading = true;
-            IList<DropdownItem> items = data.Items;
-            breadcrumb.SetItems(items == null ? new List<DropdownItem>() : data.Items);
+            IList<DropdownItem> items = data.ItemList;
+            breadcrumb.SetItems(items == null ? new List<DropdownItem>() : data.ItemList);
             breadcrumb.SetSelectedItem(data.SelectedItem);
             m_IsLoading = originalLoadingVal;
         }
@@ -454,7 +455,7 @@ internal class ExplorerControl : XtraUserControl
         DropdownItem selectedItem = e.Item as DropdownItem;
         if (selectedItem != null)
         {
-            return selectedItem.Data;
+            return selectedItem.Value;
         }
         return null;
     }
@@ -786,8 +787,8 @@ internal class ExplorerControl : XtraUserControl
         {
             switch (pe.Status)
             {
-                case PEStatus.NotLoaded:
-                case PEStatus.Loaded:
+                case PEStatus.OKNotLoaded:
+                case PEStatus.OKLoaded:
                     DropdownItem item = new DropdownItem(pe.Name, pe.ToString(), pe);
                     items.Add(item);
                     if (selectedAssembly == pe && selectedItem == null)
@@ -804,7 +805,7 @@ internal class ExplorerControl : XtraUserControl
     {
         pe.Load();
         ItemSelection data = GetAssemblyItems(pe);
-        Invoke(new AssemblySelectionHandler(ShowAssembly), new Object[] { pe, data.Items, data.SelectedItem, goToBreadcrumb });
+        Invoke(new AssemblySelectionHandler(ShowAssembly), new Object[] { pe, data.ItemList, data.SelectedItem, goToBreadcrumb });
     }
 
     private void HandleAssemblyListItemSelected(object source, SelectedItemEventArgs e)
@@ -863,7 +864,7 @@ internal class ExplorerControl : XtraUserControl
     private void LoadNamespace(INamespace ns)
     {
         ItemSelection data = GetNamespaceItems(m_NamespacesDropdown.GetAssembly(), ns);
-        Invoke(new NamespaceSelectionHandler(ShowNamespace), new Object[] { ns, data.Items, data.SelectedItem });
+        Invoke(new NamespaceSelectionHandler(ShowNamespace), new Object[] { ns, data.ItemList, data.SelectedItem });
     }
 
     private void HandleNamespaceListItemSelected(object source, SelectedItemEventArgs e)
@@ -925,7 +926,7 @@ internal class ExplorerControl : XtraUserControl
     private void LoadType(IType type)
     {
         ItemSelection data = GetTypeItems(m_TypesDropdown.GetNamespace(), type);
-        Invoke(new TypeSelectionHandler(ShowType), new Object[] { type, data.Items, data.SelectedItem });
+        Invoke(new TypeSelectionHandler(ShowType), new Object[] { type, data.ItemList, data.SelectedItem });
     }
 
     private void HandleTypeListItemSelected(object source, SelectedItemEventArgs e)
@@ -990,7 +991,7 @@ internal class ExplorerControl : XtraUserControl
         }
 
         ItemSelection data = GetMethodItems(type, method);
-        Invoke(new MethodSelectionHandler(ShowMethod), new Object[] { method, data.Items, data.SelectedItem });
+        Invoke(new MethodSelectionHandler(ShowMethod), new Object[] { method, data.ItemList, data.SelectedItem });
 
         // If there was an exception - show the Analysis Error panel.
         if (ex != null)

@@ -22,12 +22,12 @@ internal static class WebLinks
 	/// <summary> Launch the forum page  </summary>
 	static public void OpenForum()
 	{
-		Process.Start("http://www.vendor.example/ExceptionHunter/Forum/v1");
+		Browser.Open("http://www.vendor.example/ExceptionHunter/Forum/v1");
 	}
 
 	/// <summary> Launch the purchase page   </summary>
 	static public void BuyNow()
 	{
-		Process.Start("http://www.vendor.example/ExceptionHunter/BuyNow");
+		Browser.Open("http://www.vendor.example/ExceptionHunter/BuyNow");
 	}
 }

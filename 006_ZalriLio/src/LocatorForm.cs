@@ -350,7 +350,7 @@ internal class LocatorForm : XtraForm
     private void m_OkButton_Click(object sender, EventArgs e)
     {
         // Add what is left
-        foreach (var m in m_MissingAssemblies)
+        foreach (MissingAssembly m in m_MissingAssemblies)
         {
             if (m.Resolved)
             {
@@ -388,7 +388,7 @@ internal class LocatorForm : XtraForm
 
         var allRsolved = true;
         var allNotIgnored = true;
-        foreach (var missingAssembly in m_MissingAssemblies)
+        foreach (MissingAssembly missingAssembly in m_MissingAssemblies)
             if (!missingAssembly.Resolved)
                 if (missingAssembly.Ignore) allNotIgnored = false; else allRsolved = false;
         if (allRsolved)
@@ -408,7 +408,7 @@ internal class LocatorForm : XtraForm
 
     private void m_SelectAllButton_Click(object sender, EventArgs e)
     {
-        foreach (var missingAssembly in m_MissingAssemblies)
+        foreach (MissingAssembly missingAssembly in m_MissingAssemblies)
             if (!missingAssembly.Resolved)
                 missingAssembly.Ignore = true;
 
@@ -418,7 +418,7 @@ internal class LocatorForm : XtraForm
 
     private void m_SelectNoneButton_Click(object sender, EventArgs e)
     {
-        foreach (var missingAssembly in m_MissingAssemblies)
+        foreach (MissingAssembly missingAssembly in m_MissingAssemblies)
             missingAssembly.Ignore = false;
 
         m_MissingGridView.RefreshData();

@@ -25,9 +25,13 @@ internal sealed class MessageFilter : IMessageFilter
 		return ((uint) (lParam.ToInt32() & -65536)) >> 0x10;
 	}
 
+	// user32 exists on Windows only; elsewhere (Mono on Linux) the wheel message is left to the
+	// focused control as usual instead of failing in WindowFromPoint.
+	static readonly bool s_HasUser32 = Environment.OSVersion.Platform == PlatformID.Win32NT;
+
 	public bool PreFilterMessage(ref Message m)
 	{
-		if (m.Msg != 0x20a)
+		if (m.Msg != 0x20a || !s_HasUser32)
 		{
 			return false;
 		}

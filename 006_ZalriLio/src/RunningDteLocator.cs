@@ -15,6 +15,12 @@ static class RunningDteLocator
       {
       IDictionary<string, object> result = new Dictionary<string, object>();
 
+      // The running-object table is a Windows (ole32) service; elsewhere there are no running copies.
+      if (Environment.OSVersion.Platform != PlatformID.Win32NT)
+         {
+         return result;
+         }
+
       try
          {
          UCOMIRunningObjectTable rot;

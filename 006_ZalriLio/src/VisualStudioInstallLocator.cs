@@ -8,6 +8,7 @@ using Microsoft.Win32;
 
 using ZalriLio.Shared.Registry;
 using ZalriLio.Shared.Utils;
+using ZalriLio.ExceptionHunter.UI;
 
 sealed class VisualStudioInstallLocator
    {

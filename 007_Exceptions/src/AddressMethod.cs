@@ -23,7 +23,7 @@ sealed internal class AddressMethod : ArrayMethodBase
     {
         get
         {
-            return new ReferenceTypeModel(arrayType.ElementType);
+            return new ReferenceTypeModel(arrayType.ArrayOf);
         }
     }
 
@@ -32,8 +32,8 @@ sealed internal class AddressMethod : ArrayMethodBase
         get
         {
             // One slot per dimension; a rank-2 array gets index parameters 0 and 1.
-            IVariable[] parameters = new IVariable[arrayType.Rank];
-            for (int i = 0; i < arrayType.Rank; i++)
+            IVariable[] parameters = new IVariable[arrayType.Dimensions];
+            for (int i = 0; i < arrayType.Dimensions; i++)
             {
                 parameters[i] = new ArrayIndexParameter(i, int32Type);
             }

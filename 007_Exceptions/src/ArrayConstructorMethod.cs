@@ -24,7 +24,7 @@ internal sealed class ArrayConstructorMethod : ArrayMethodBase
 	{
 		get
 		{
-			int rank = arrayType.GetRank();
+			int rank = arrayType.Dimensions;
 			IVariable[] parameters = new IVariable[specifiesLowerBound ? rank * 2 : rank];
 			for (int index = 0; index < rank; index++)
 			{

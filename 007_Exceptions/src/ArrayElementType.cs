@@ -36,7 +36,7 @@ internal sealed class ArrayElementType : IBindableType, IType, IClass, IDescribe
     /// Cached view over the list generic instantiated with the element type; it stays null when no
     /// list generic was given.
     /// </summary>
-    private BoundTypeView _listOfArrayOf;
+    private IType _listOfArrayOf;
 
     /// <summary>
     /// Filled once on the first read of Methods, and the same list is returned after that.
@@ -70,7 +70,7 @@ internal sealed class ArrayElementType : IBindableType, IType, IClass, IDescribe
         this._typeIdentifier = TypeIdRegistry.GetOrAssignId(this);
     }
 
-    private BoundTypeView ListOfArrayOf
+    private IType ListOfArrayOf
     {
         get
         {
@@ -78,7 +78,7 @@ internal sealed class ArrayElementType : IBindableType, IType, IClass, IDescribe
             // view, or null.
             if (this._listOfArrayOf == null && this._listGeneric != null)
             {
-                this._listOfArrayOf = new BoundTypeView(this._listGeneric.InstanceWithTypeParameters(new IType[] { this._arrayOf }));
+                this._listOfArrayOf = this._listGeneric.InstanceWithTypeParameters(new IType[] { this._arrayOf });
             }
             return this._listOfArrayOf;
         }
@@ -239,11 +239,11 @@ internal sealed class ArrayElementType : IBindableType, IType, IClass, IDescribe
     {
         get
         {
-            // Computed once for this array from CecilClass.GetOverridesFromBase and cached; a null
+            // Computed once for this array from CecilClass.FindImplicitOverrides and cached; a null
             // result is recomputed on the next read.
             if (this._implicitOverrides == null)
             {
-                this._implicitOverrides = CecilClass.GetOverridesFromBase(this);
+                this._implicitOverrides = CecilClass.FindImplicitOverrides(this);
             }
             return this._implicitOverrides;
         }
@@ -307,6 +307,31 @@ internal sealed class ArrayElementType : IBindableType, IType, IClass, IDescribe
     }
 
     // Properties: IClass
+    // An array type is sealed and concrete; it is generic when its element type is.
+    public bool IsSealed
+    {
+        get { return true; }
+    }
+
+    public bool IsInterface
+    {
+        get { return false; }
+    }
+
+    public bool IsAbstract
+    {
+        get { return false; }
+    }
+
+    public bool IsGeneric
+    {
+        get
+        {
+            IClass type = this._arrayOf as IClass;
+            return type != null && type.IsGeneric;
+        }
+    }
+
     public AccessModifier Access
     {
         get

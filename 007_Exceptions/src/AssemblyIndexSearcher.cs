@@ -106,12 +106,12 @@ internal sealed class AssemblyIndexSearcher : ISessionSearcher
             if (!anyFound) break;
             Array.Sort(next, delegate(MatchPair left, MatchPair right)
             {
-                return CompareByWordPosition(left != null ? left.Match().a() : null, right != null ? right.Match().a() : null, word);
+                return CompareByWordPosition(left != null ? left.Match.Value : null, right != null ? right.Match.Value : null, word);
             });
-            foreach (MatchPair tmp in next) if (tmp != null && !keys.ContainsKey(tmp.Match().a()))
+            foreach (MatchPair tmp in next) if (tmp != null && !keys.ContainsKey(tmp.Match.Value))
                 {
-                    keys[tmp.Match().a()] = tmp.Match().a();
-                    ret.Add(tmp.Match().b());
+                    keys[tmp.Match.Value] = tmp.Match.Value;
+                    ret.Add(tmp.Match.OriginalString);
                     count++;
                 }
         }
@@ -145,7 +145,7 @@ internal sealed class AssemblyIndexSearcher : ISessionSearcher
                     if (enumerators[i].Value.MoveNext())
                     {
                         moved = true;
-                        object match = ResolveComboName(enumerators[i].Key, enumerators[i].Value.Current.BestMatch().b());
+                        object match = ResolveComboName(enumerators[i].Key, enumerators[i].Value.Current.BestMatch.OriginalString);
                         if (match != null)
                         {
                             yield return match;
@@ -208,9 +208,9 @@ internal sealed class AssemblyIndexSearcher : ISessionSearcher
                     {
                         moved = true;
                         MatchPair name = enumerators[i].Value.Current;
-                        if (name.BestMatch().a().Contains(phrase))
+                        if (name.BestMatch.Value.Contains(phrase))
                         {
-                            object match = ResolveComboName(enumerators[i].Key, name.BestMatch().b());
+                            object match = ResolveComboName(enumerators[i].Key, name.BestMatch.OriginalString);
                             if (match != null)
                             {
                                 yield return match;
@@ -253,13 +253,13 @@ internal sealed class AssemblyIndexSearcher : ISessionSearcher
                         moved = true;
                         MatchPair name = enumerators[i].Value.Current;
 
-                        int lastDotI = name.BestMatch().a().IndexOf(phrase);
+                        int lastDotI = name.BestMatch.Value.IndexOf(phrase);
                         if (lastDotI < 3) continue;
                         
-                        object cls = ResolveComboName(enumerators[i].Key, name.BestMatch().b());
+                        object cls = ResolveComboName(enumerators[i].Key, name.BestMatch.OriginalString);
                         if (cls == null) continue;
                         
-                        string addString = name.BestMatch().a();
+                        string addString = name.BestMatch.Value;
                         int addLength = addString.Length;
                         for (int j = lastDotI + phrase.Length + (addDot ? 1 : 0); j < addString.Length; j++) if (addString[j] == '.')
                             {
@@ -270,7 +270,7 @@ internal sealed class AssemblyIndexSearcher : ISessionSearcher
                         if (!lookup.ContainsKey(addString))
                         {
                             lookup[addString] = addString;
-                            ret.Add(name.BestMatch().b().Substring(lastDotI, addLength - lastDotI));
+                            ret.Add(name.BestMatch.OriginalString.Substring(lastDotI, addLength - lastDotI));
                         }
                         count++;
                     }

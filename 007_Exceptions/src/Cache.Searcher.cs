@@ -43,7 +43,7 @@ internal sealed partial class PrefixSearcher
 				TrieNode siblingNode = _cache.ReadNode(sibling);
 				var siblingMatch = _cache.ReadMatch(siblingNode.GetMatchIndex());
 
-				if (siblingNode.GetLength() > 0 && siblingMatch != null && siblingMatch.String[siblingNode.GetOffset()] == matchString[i])
+				if (siblingNode.GetLength() > 0 && siblingMatch != null && siblingMatch.Value[siblingNode.GetOffset()] == matchString[i])
 				{
 					result = sibling;
 					resultNode = siblingNode;
@@ -71,7 +71,7 @@ internal sealed partial class PrefixSearcher
 				maximumLength = matchString.Length - i;
 			}
 
-			if (!(matchString.Substring(i, maximumLength)).Equals(resultMatch.String.Substring(resultNode.GetOffset(), maximumLength)))
+			if (!(matchString.Substring(i, maximumLength)).Equals(resultMatch.Value.Substring(resultNode.GetOffset(), maximumLength)))
 			{
 				return uint.MaxValue;
 			}
@@ -177,7 +177,7 @@ internal sealed partial class PrefixSearcher
 
 				TrieNode parentNode = _parent.cache.ReadNode(_current);
 				SubstringMatch parentMatch = _parent.cache.ReadMatch(parentNode.GetMatchIndex());
-				_returnedStrings[parentMatch.String] = true;
+				_returnedStrings[parentMatch.Value] = true;
 
 				return true;
 			}
@@ -222,13 +222,13 @@ internal sealed partial class PrefixSearcher
 				return MoveNext();
 			}
 
-			if (_returnedStrings.ContainsKey(nextMatch.String))
+			if (_returnedStrings.ContainsKey(nextMatch.Value))
 			{
 				// we've already done this one, go round again
 				return MoveNext();
 			}
 
-			_returnedStrings[nextMatch.String] = true;
+			_returnedStrings[nextMatch.Value] = true;
 			return true;
 		}
 
@@ -328,7 +328,7 @@ internal sealed partial class PrefixSearcher
 
 				TrieNode parentNode = _parent.cache.ReadNode(_current);
 				SubstringMatch parentMatch = _parent.cache.ReadMatch(_parent.searcher.FindEntryNode(parentNode.GetMatchIndex()));
-				_returnedStrings[parentMatch.String] = true;
+				_returnedStrings[parentMatch.Value] = true;
 
 				return true;
 			}
@@ -381,7 +381,7 @@ internal sealed partial class PrefixSearcher
 						uint otherMatchId = _parent.searcher.FindEntryNode(nextNode.GetMatchIndex());
 						otherMatch = _parent.cache.ReadMatch(otherMatchId);
 
-						if (!_returnedStrings.ContainsKey(otherMatch.String))
+						if (!_returnedStrings.ContainsKey(otherMatch.Value))
 						{
 							break;
 						}
@@ -389,7 +389,7 @@ internal sealed partial class PrefixSearcher
 				}
 			}
 
-			_returnedStrings[otherMatch.String] = true;
+			_returnedStrings[otherMatch.Value] = true;
 
 			return true;
 		}

@@ -14,6 +14,8 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 
 	private uint currentId = 0;
 
+	private uint currentMatchId = 0;
+
 	private readonly object locker = new object();
 
 	private readonly List<int> nodeDataStarts = new List<int>();
@@ -74,12 +76,12 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 		store.Read(header, 0, 4);
 		if (header[0] != 'E' || header[1] != 'H' ||
 			header[2] != 'i' || header[3] != 'x')
-			throw new InvalidOperationException(Strings.ExceptionMessages.InvalidCacheFileFormat());
+			throw new InvalidOperationException(ZalriLio.Exceptions.Strings.ExceptionMessages.InvalidCacheFileFormat());
 
 		// File version
 		uint version = ReadUInt32();
 		if (version != 0x100)
-			throw new InvalidOperationException(Strings.ExceptionMessages.InvalidCacheFileFormat());
+			throw new InvalidOperationException(ZalriLio.Exceptions.Strings.ExceptionMessages.InvalidCacheFileFormat());
 
 		// Read length of whole header
 		int headerLen = ReadInt32();
@@ -89,7 +91,7 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 		int verLen = ReadInt32();
 
 		if (headerLen != (20 + sigLen + verLen))
-			throw new InvalidOperationException(Strings.ExceptionMessages.InvalidCacheFileFormat());
+			throw new InvalidOperationException(ZalriLio.Exceptions.Strings.ExceptionMessages.InvalidCacheFileFormat());
 
 		byte[] sig = new byte[sigLen];
 		byte[] ver = new byte[verLen];
@@ -344,6 +346,98 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 			SubstringMatch result = new SubstringMatch(textData, kind, length);
 			return result;
 		}
+	}
+
+	/// <summary>Adds the given <see cref="SubstringMatch"/> to the cache and returns its new
+	/// identifier. Identifiers are given in order from 0; the text goes at the end of the file, and
+	/// the entry's links start empty (<see cref="uint.MaxValue"/>).</summary>
+	/// <param name="match">The <see cref="SubstringMatch"/> to add.</param>
+	/// <returns>The new match identifier.</returns>
+	public uint WriteMatch(SubstringMatch match)
+	{
+		lock (locker)
+		{
+			uint result = currentMatchId;
+			currentMatchId++;
+
+			int offset = (int)result & 1023; // pos
+			int segment = (int)result >> 10; // segment
+
+			if (segment >= matchDataStarts.Count)
+			{
+				store.Seek(0, SeekOrigin.End);
+				int lastFileLength = (int)store.Position;
+
+				store.Write(new byte[18 * 1024 + 4], 0, 18 * 1024 + 4);
+
+				// Update previous pointer
+				store.Seek(matchDataStarts[matchDataStarts.Count - 1], SeekOrigin.Begin);
+				WriteInt32(lastFileLength);
+
+				matchDataStarts.Add(lastFileLength);
+			}
+
+			byte[] data = Encoding.UTF8.GetBytes(match.OriginalString);
+
+			store.Seek(0, SeekOrigin.End);
+			int position = (int)store.Position;
+			WriteInt32(data.Length);
+			store.Write(data, 0, data.Length);
+
+			byte[] entry = new byte[18];
+			WriteInt32(position, entry, 0);
+			WriteUInt32(match.Identifier, entry, 4);
+			WriteInt16((short)match.MatchType, entry, 8);
+			WriteUInt32(uint.MaxValue, entry, 10);
+			WriteUInt32(uint.MaxValue, entry, 14);
+
+			store.Seek(matchDataStarts[segment] + 4 + (offset * 18), SeekOrigin.Begin);
+			store.Write(entry, 0, 18);
+			return result;
+		}
+	}
+
+	/// <summary>Writes the matches, links and nodes of an index built in memory to a new cache file
+	/// at <paramref name="path"/>, keeping their identifiers.</summary>
+	/// <param name="cache">The index to save.</param>
+	/// <param name="path">The file to write; an existing file is replaced.</param>
+	public static void Save(SearchCache cache, string path)
+	{
+		if (cache == null)
+			throw new ArgumentNullException("cache");
+
+		// Written beside the target and then moved into place: Mono does not refuse a reader while
+		// the file is open for writing, so a half-written index must never stand under its name.
+		string temporary = path + ".tmp";
+		using (CacheFile file = new CacheFile(temporary))
+		{
+			int sectionLength = file.WriteHeader(cache.Signature, cache.Version);
+
+			file.matchDataStarts.Add(sectionLength);
+			file.nodeDataStarts.Add(sectionLength + (1024 * 18) + 4);
+			file.store.Write(new byte[18 * 1024 + 4], 0, 18 * 1024 + 4);
+			file.store.Write(new byte[16 * 1024 + 4], 0, 16 * 1024 + 4);
+
+			IList<SubstringMatch> matches = cache.GetMatches();
+			for (int i = 0; i < matches.Count; i++)
+				file.WriteMatch(matches[i]);
+
+			for (uint i = 0; i < matches.Count; i++)
+			{
+				uint next = cache.GetForwardLink(i);
+				if (next != uint.MaxValue)
+					file.LinkMatches(i, next);
+			}
+
+			foreach (TrieNode node in cache.GetNodes())
+				file.WriteNode(node);
+
+			file.Flush();
+		}
+
+		if (File.Exists(path))
+			File.Delete(path);
+		File.Move(temporary, path);
 	}
 
 	public void LinkMatches(uint match1, uint match2)

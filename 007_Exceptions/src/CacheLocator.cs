@@ -210,7 +210,7 @@ internal sealed class CacheLocator {
 			using (System.Security.Cryptography.MD5 checker = System.Security.Cryptography.MD5.Create ()) {
 				
 				byte[] buffer1 = Encoding.UTF8.GetBytes (sb.ToString ());
-				byte[] buffer2 = checker.TransformFinalBlock (buffer1, 0, buffer1.Length);
+				byte[] buffer2 = checker.ComputeHash (buffer1);
 				
 				StringBuilder sb2 = new StringBuilder ();
 				

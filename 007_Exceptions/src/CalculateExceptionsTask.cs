@@ -74,7 +74,7 @@ internal sealed class CalculateExceptionsTask : AsyncTask, IAsyncTask<IThrownExc
     {
         GetSession().LockSession();
 
-        e engine;
+        ExceptionAnalysis engine;
         IMethodReference method;
 
         try
@@ -85,9 +85,9 @@ internal sealed class CalculateExceptionsTask : AsyncTask, IAsyncTask<IThrownExc
             GetSession().GetEngine().ApplyChattyClassOptions();
             engine = GetSession().GetEngine().GetAnalysisEngine();
             method = (IMethodReference) targetMethod;
-            engine.a (method, engine.a (method), engine.aim (method));
-            engine.ail();
-            engine.a (GetSession().GetEngine().AnalysisOptions);
+            engine.EnqueueSignature (method, engine.AnalysisInstance (method), engine.AnalysisParameters (method));
+            engine.Initialize();
+            engine.Options = GetSession().GetEngine().AnalysisOptions;
         }
         finally
         {
@@ -105,13 +105,13 @@ internal sealed class CalculateExceptionsTask : AsyncTask, IAsyncTask<IThrownExc
                 try
                 {
                     // Record which method is currently being analysed
-                    IMethodReference obj = engine.a();
+                    IMethodReference obj = engine.CurrentMethod;
                     if (obj != null)
                     {
                         currentObject = obj.ToString();
                     }
 
-                    keepGoing = engine.aik();
+                    keepGoing = engine.ProcessNextMessage();
                 }
                 finally
                 {
@@ -129,11 +129,11 @@ internal sealed class CalculateExceptionsTask : AsyncTask, IAsyncTask<IThrownExc
             {
                 if (finishedEarly)
                 {
-                    engine.a ((IMethodSignature) null);
+                    engine.MarkDependentSignatures ((IMethodSignature) null);
                 }
 
-                engine.d();
-                engine.b();
+                engine.ReportMessages();
+                engine.Reset();
             }
             finally
             {
@@ -148,7 +148,7 @@ internal sealed class CalculateExceptionsTask : AsyncTask, IAsyncTask<IThrownExc
             GetSession().LockSession();
             try
             {
-                IThrownExceptions thrownExceptions = new ThrownExceptions (engine.ain (method), targetMethod, GetSession().GetEngine().GetAnalysisEngine());
+                IThrownExceptions thrownExceptions = new ThrownExceptions (engine.GetExceptionsForMethod (method), targetMethod, GetSession().GetEngine().GetTypeProvider());
                 result = new LockedThrownExceptions (GetSession(), thrownExceptions);
             }
             finally

@@ -44,9 +44,10 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
 
     internal static IType ResolveType(TypeReference reference, ITypeResolver routeFinder)
     {
-        if (reference == null)
+        // Cecil 0.11 gives void as a reference to System.Void where older versions gave null.
+        if (reference == null || reference.MetadataType == MetadataType.Void)
         {
-            return TypeCatalog.Create();
+            return TypeCatalog.GetInstance();
         }
 
         IMetadataScope scope;
@@ -90,15 +91,15 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
         if (arrayType != null)
         {
             var genericIListType = routeFinder.GenericIListType as IGenericType<IType>;
-            return new ArrayElementType(ResolveType(arrayType.ElementType, routeFinder), routeFinder.TypeWithName("System.Array", routeFinder.CoreAssembly), arrayType.Dimensions.Count, routeFinder.ValueType(8), genericIListType, routeFinder);
+            return new ArrayElementType(ResolveType(arrayType.ElementType, routeFinder), routeFinder.TypeWithName("System.Array", routeFinder.CoreAssembly), arrayType.Dimensions.Count, routeFinder.ValueType(TypeCategory.Int32), genericIListType, routeFinder);
         }
 
-        var byReferenceType = reference as ReferenceType;
+        var byReferenceType = reference as ByReferenceType;
         if (byReferenceType != null)
         {
             if (byReferenceType.ElementType == null)
             {
-                return new ReferenceTypeModel(TypeCatalog.Create());
+                return new ReferenceTypeModel(TypeCatalog.GetInstance());
             }
             return new ReferenceTypeModel(ResolveType(byReferenceType.ElementType, routeFinder));
         }
@@ -127,7 +128,7 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
         {
             return ResolveType(pinnedType.ElementType, routeFinder);
         }
-        var requiredModifierType = reference as ModType;
+        var requiredModifierType = reference as IModifierType;
         if (requiredModifierType != null)
         {
             return ResolveType(requiredModifierType.ElementType, routeFinder);
@@ -135,7 +136,7 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
         var functionPointerType = reference as FunctionPointerType;
         if (functionPointerType != null)
         {
-            return new PointerTypeModel(TypeCatalog.Create());
+            return new PointerTypeModel(TypeCatalog.GetInstance());
         }
         return routeFinder.TypeWithName(reference.FullName, string.Intern((assemblyNameReference != null) ? assemblyNameReference.FullName : (module != null) ? module.Assembly.Name.FullName : ""));
     }
@@ -192,7 +193,7 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
         }
 
 
-        TypeReference returnType = reference.ReturnType.ReturnType;
+        TypeReference returnType = reference.ReturnType;
         IType genericReturnType = ResolveType(returnType, typeResolver);
         var returnReference = genericReturnType as IBindableType;
         if (genericReturnType is TypeCatalog)
@@ -349,7 +350,7 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
                     }
                     else
                     {
-                        baseType = ObjectTypeFallback.Create();
+                        baseType = ObjectTypeFallback.GetInstance();
                     }
                 }
                 else
@@ -390,19 +391,19 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
 
                 if (definition.Interfaces != null)
                 {
-                    foreach (TypeReference reference in definition.Interfaces)
+                    foreach (InterfaceImplementation implementation in definition.Interfaces)
                     {
-                        interfaces.Add(ResolveType(reference, typeResolver));
+                        interfaces.Add(ResolveType(implementation.InterfaceType, typeResolver));
                     }
 
                     if (IsArray())
                     {
-                        interfaces.Add(ArrayInterfaceMarker.Create());
+                        interfaces.Add(ArrayInterfaceMarker.GetInstance());
                     }
 
                     if (definition.FullName.Equals("System.Nullable`1"))
                     {
-                        interfaces.Add(NullableInterfaceMarker.Create());
+                        interfaces.Add(NullableInterfaceMarker.GetInstance());
                     }
                 }
             }
@@ -433,10 +434,6 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
             if (methods == null)
             {
                 methods = new List<IMethodReference>();
-                foreach (MethodDefinition constructor in definition.Constructors)
-                {
-                    AddMethod(constructor);
-                }
                 foreach (MethodDefinition method in definition.Methods)
                 {
                     AddMethod(method);
@@ -679,7 +676,7 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
 
     public uint? SymbolToken
     {
-        get { return definition.MetadataToken.ToUInt(); }
+        get { return definition.MetadataToken.ToUInt32(); }
     }
 
     public override string ToString()

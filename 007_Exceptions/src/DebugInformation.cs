@@ -1,7 +1,7 @@
 /*
  * Opens the debug symbols of an assembly file and maps its methods, or single IL offsets inside
- * them, to source locations. The constructor creates the COM metadata dispenser, opens the
- * assembly's metadata, and hands it to SymBinder to get an ISymbolReader; any failure becomes
+ * them, to source locations. The constructor hands the assembly file to SymBinder to get an
+ * ISymbolReader; any failure becomes
  * NoDebugInformationException. Each lookup turns a method into a symbol token, reads that method's
  * sequence points, and wraps the chosen ones in a location object. A single static lock serialises
  * construction, disposal, lookups and every later read of the symbol documents held by those
@@ -66,37 +66,11 @@ sealed class DebugInformation : IDebugInformation
             try
             {
                 _assembly = assembly;
-                Guid clsidMetaDataDispenser = new Guid(0xe5cb7a31, 0x7512, 0x11d2, 0x89, 0xce, 0x00, 0x80, 0xc7, 0x92, 0xe5, 0xd8);
-                Guid iidMetaDataDispenser = new Guid(0x809c652e, 0x7396, 0x11d2, 0x97, 0x71, 0x00, 0xa0, 0xc9, 0xb4, 0xd5, 0x0c);
-                Guid iidMetaDataImport = new Guid(0x7dac8207, 0xd3ae, 0x4c75, 0x9b, 0x67, 0x92, 0x80, 0x1a, 0x49, 0x7d, 0x44);
-                
-                object objAsMetaDataDispenser;
-                // From here to the end of the try, any exception (for example from this call, the
-                // cast or OpenScope) is wrapped in NoDebugInformationException by the general
-                // catch below.
-                NativeMethods.CoCreateInstance(ref clsidMetaDataDispenser, null, 1, ref iidMetaDataDispenser, out objAsMetaDataDispenser);
-
-                IMetaDataDispenser dispenser = (IMetaDataDispenser)objAsMetaDataDispenser;
-                object objAsMetaDataImport;
-
-                dispenser.OpenScope(assemblyFilename, 0, ref iidMetaDataImport, out objAsMetaDataImport);
-
-                IntPtr pUnk = IntPtr.Zero;
-                try
-                {
-                    // The raw interface pointer holds its own reference, and the finally block
-                    // releases it whether or not GetReader succeeds; the reader searches for
-                    // symbols in the assembly's own directory.
-                    pUnk = Marshal.GetComInterfaceForObject(objAsMetaDataImport, typeof(IMetadataImport));
-                    _binder = _symbolBinder.GetReader(pUnk, assemblyFilename, Path.GetDirectoryName(assemblyFilename));
-                }
-                finally
-                {
-                    if (pUnk != IntPtr.Zero)
-                    {
-                        Marshal.Release(pUnk);
-                    }
-                }
+                // The symbols are read by the program's own SymBinder over Mono.Cecil, which opens
+                // the assembly file itself: the COM metadata dispenser (ole32) the Windows binder
+                // needs does not exist here, so no importer is passed. The reader looks for the
+                // symbols in the assembly's own directory.
+                _binder = _symbolBinder.GetReader(IntPtr.Zero, assemblyFilename, Path.GetDirectoryName(assemblyFilename));
 
                 if (_binder == null)
                 {
@@ -616,13 +590,4 @@ sealed class DebugInformation : IDebugInformation
     ISymbolReader _binder;
     #endregion
 
-    #region COM imports
-
-    private static class NativeMethods
-    {
-        [DllImport("ole32.dll")]
-        public static extern int CoCreateInstance([In] ref Guid rclsid, [In, MarshalAs(UnmanagedType.IUnknown)] object pUnkOuter, [In] uint dwClsContext, [In] ref Guid riid, [MarshalAs(UnmanagedType.Interface)] out object ppv);
-    }
-
-    #endregion
 }

@@ -78,7 +78,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 
 	private List<string> searchPaths;
 
-	private AnalysisEngine engine;
+	private ExceptionAnalysis engine;
 
 	private readonly IOptions options;
 
@@ -92,7 +92,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 
 	private readonly MethodFilter userFilter = new MethodFilter();
 
-	private readonly ChattyClassFilter chattyClassFilter = new ChattyClassFilter();
+	private readonly FrameworkMethodFilter chattyClassFilter = new FrameworkMethodFilter();
 
 	private Dictionary<string, IDebugInformation> debugInformation = new Dictionary<string, IDebugInformation>();
 
@@ -183,8 +183,8 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 		this.context.AddLoader(this.pathLoader);
 		this.context.AddLoader(this.gacLoader);
 		this.searchGac = true;
-		this.engine = new AnalysisEngine(this.context.GetTypeProvider());
-		this.engine.SetOptions(this.options);
+		this.engine = new ExceptionAnalysis(this.context.GetTypeProvider());
+		this.engine.Options = this.options;
 		this.AddMethodFilter(this.userFilter, -1);
 		this.AddMethodFilter(this.chattyClassFilter, -2);
 		Thread thread = new Thread(new ThreadStart(this.IndexAssemblies));
@@ -383,7 +383,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 		if (this.cacheLoaded)
 		{
 			SignatureCache signatureCache = new SignatureCache();
-			signatureCache.LoadPrecomputed(this.loadedAssemblyNames, this.engine.GetMethodCache(), this.context);
+			signatureCache.LoadPrecomputed(this.loadedAssemblyNames, this.engine.Analyzer, this.context);
 			this.cacheLoaded = false;
 			this.loadedAssemblyNames.Clear();
 			System.GC.Collect();
@@ -393,7 +393,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 	public void LoadCache()
 	{
 		SignatureCache signatureCache = new SignatureCache();
-		signatureCache.LoadPrecomputed(this.loadedAssemblyNames, this.engine.GetMethodCache(), this.context);
+		signatureCache.LoadPrecomputed(this.loadedAssemblyNames, this.engine.Analyzer, this.context);
 		this.loadedAssemblyNames.Clear();
 		System.GC.Collect();
 		this.cacheLoaded = true;
@@ -402,7 +402,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 	public void SaveCache()
 	{
 		SignatureCache signatureCache = new SignatureCache();
-		signatureCache.SavePrecomputed(this.engine.GetMethodCache(), this.context);
+		signatureCache.SavePrecomputed(this.engine.Analyzer, this.context);
 		System.GC.Collect();
 	}
 
@@ -467,18 +467,18 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 		{
 			throw new ObjectDisposedException("EngineSession");
 		}
-		this.engine = new AnalysisEngine(this.context.GetTypeProvider());
-		this.engine.SetOptions(this.options);
+		this.engine = new ExceptionAnalysis(this.context.GetTypeProvider());
+		this.engine.Options = this.options;
 		this.engine.SetMessageDelegate(this.messageTarget);
 		foreach (KeyValuePair<IMethodFilter, int> keyValuePair in this.methodFilters)
 		{
-			this.engine.AddMethodFilter(keyValuePair.Key, keyValuePair.Value);
+			this.engine.SetMethodFilter(keyValuePair.Key, keyValuePair.Value);
 		}
 	}
 
 	internal void ApplyChattyClassOptions()
 	{
-		this.chattyClassFilter.SetIgnoreChattyClasses(this.AnalysisOptions.IgnoreChattyClasses);
+		this.chattyClassFilter.Enabled = this.AnalysisOptions.IgnoreChattyClasses;
 	}
 
 	public IThrownExceptions CalculateExceptionsThrownByMethod(IClassMethod method)
@@ -497,8 +497,8 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 		{
 			throw new InvalidOperationException(ExceptionMessages.MethodNotAnalysable());
 		}
-		this.chattyClassFilter.SetIgnoreChattyClasses(this.AnalysisOptions.IgnoreChattyClasses);
-		IEnumerable<ExceptionValue> exceptions = this.engine.CalculateExceptions(methodReference);
+		this.chattyClassFilter.Enabled = this.AnalysisOptions.IgnoreChattyClasses;
+		IEnumerable<ExceptionValue> exceptions = this.engine.GetExceptionsForMethod(methodReference);
 		ExceptionCache.GetInstance().FlushDirty();
 		return new ThrownExceptions(exceptions, method, this.context.GetTypeProvider());
 	}
@@ -510,7 +510,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 			throw new ObjectDisposedException("EngineSession");
 		}
 		this.methodFilters.Add(new KeyValuePair<IMethodFilter, int>(filter, priority));
-		this.engine.AddMethodFilter(filter, priority);
+		this.engine.SetMethodFilter(filter, priority);
 	}
 
 	public void FilterAssembly(IAssembly assembly)
@@ -683,7 +683,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 			switch (error)
 			{
 			case EngineError.CouldNotAnalyseMethod:
-				result = string.Format(CultureInfo.InvariantCulture, Errors.CouldNotAnalyseMethod(), new object[]
+				result = string.Format(CultureInfo.InvariantCulture, Errors.CouldNotAnalyseMethod, new object[]
 				{
 					arguments[0],
 					arguments[1],
@@ -691,7 +691,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 				});
 				return result;
 			case EngineError.UnexpectedException:
-				result = string.Format(CultureInfo.InvariantCulture, Errors.UnexpectedException(), new object[]
+				result = string.Format(CultureInfo.InvariantCulture, Errors.UnexpectedException, new object[]
 				{
 					arguments[0]
 				});
@@ -787,6 +787,16 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 			}
 			catch (IOException)
 			{
+				if (stream != null)
+				{
+					stream.Close();
+				}
+				return null;
+			}
+			catch (InvalidOperationException)
+			{
+				// A bad index header: the index is built again.
+				stream.Close();
 				return null;
 			}
 			catch
@@ -876,7 +886,7 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 		}
 	}
 
-	internal AnalysisEngine GetAnalysisEngine()
+	internal ExceptionAnalysis GetAnalysisEngine()
 	{
 		return this.engine;
 	}
@@ -958,8 +968,14 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 				return;
 			}
 			List<string> list = new List<string>();
-			list.AddRange(Directory.GetFiles(path));
-			list.AddRange(Directory.GetFiles(text2));
+			if (Directory.Exists(path))
+			{
+				list.AddRange(Directory.GetFiles(path));
+			}
+			if (Directory.Exists(text2))
+			{
+				list.AddRange(Directory.GetFiles(text2));
+			}
 			foreach (string text3 in list)
 			{
 				string extension = Path.GetExtension(text3);

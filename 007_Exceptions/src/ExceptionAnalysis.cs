@@ -203,6 +203,7 @@ internal sealed partial class ExceptionAnalysis : ZalriLio.Exceptions.Analysis.I
     m_methodsToCallers = null;
     m_currentSignature = null;
     m_messages = null;
+    m_flows = null;
   }
 
   /// <summary>

@@ -41,13 +41,16 @@ internal sealed class ExceptionPath : IExceptionPath
 
     public bool ExactClass
     {
-        get { return source.Values.FiniteTypes; }
+        get { return source.ThrownValues.FiniteTypes; }
     }
 
     public IClassMethod Method
     {
         get
         {
+            if (source.Source == null)
+                return null;
+
             IClassMethod result = source.Source.Declarer as IClassMethod;
 
             if (result == null)
@@ -75,7 +78,7 @@ internal sealed class ExceptionPath : IExceptionPath
         }
     }
 
-    private static bool Matches(IValueSet z, IType expected)
+    private static bool Matches(IValueSet z, IClass expected)
     {
         if (z.FiniteTypes)
         {
@@ -99,8 +102,8 @@ internal sealed class ExceptionPath : IExceptionPath
         bool onePath = false;
         foreach (ExceptionValue caller in source.Exceptions)
         {
-            if ((caller.Source != null && !caller.Source.Equals(source.Source))
-                || !Matches(caller.Values, exceptionClass))
+            if ((caller.Source != null && source.Source != null && !caller.Source.Equals(source.Source))
+                || !Matches(caller.ThrownValues, exceptionClass))
                 continue;
 
             if (caller.Source == null)
@@ -131,7 +134,7 @@ internal sealed class ExceptionPath : IExceptionPath
 
             foreach (ExceptionValue caller in source.Exceptions)
             {
-                if (!Matches(caller.Values, exceptionClass))
+                if (!Matches(caller.ThrownValues, exceptionClass))
                     continue;
 
                 if (caller.Source == null)

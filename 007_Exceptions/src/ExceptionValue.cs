@@ -186,6 +186,49 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
         }
     }
 
+    /// <summary>
+    /// Where the exception leaves its method: the method and the point (a throw, or the call it
+    /// comes out of); null for an exception that stands for several (combined) or has no method yet.
+    /// </summary>
+    public ThrowLocation Source
+    {
+        get
+        {
+            if ( this.thrownBy == null || this.method == null )
+            {
+                return null;
+            }
+
+            return new ThrowLocation( this.method.MethodBase, this.thrownBy.SequenceNumber );
+        }
+    }
+
+    /// <summary>
+    /// The sources that come from an analysed method (a callee's exceptions, or the exceptions a
+    /// combined one stands for); null when there are none.
+    /// </summary>
+    public IEnumerable<ExceptionValue> Exceptions
+    {
+        get
+        {
+            if ( this.sources == null )
+            {
+                return null;
+            }
+
+            List<ExceptionValue> analysed = new List<ExceptionValue>();
+            foreach ( ExceptionValue source in this.sources )
+            {
+                if ( source.method != null )
+                {
+                    analysed.Add( source );
+                }
+            }
+
+            return analysed.Count == 0 ? null : analysed;
+        }
+    }
+
     public
     void
     ApplySubstitution(
@@ -282,4 +325,44 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
     private
     int
     hashCode;
+}
+
+/// <summary>
+/// A method and a point in it.
+/// </summary>
+internal sealed class ThrowLocation : IEquatable<ThrowLocation>
+{
+    private readonly IMethodReference declarer;
+    private readonly int sequenceNumber;
+
+    public ThrowLocation( IMethodReference declarer, int sequenceNumber )
+    {
+        this.declarer = declarer;
+        this.sequenceNumber = sequenceNumber;
+    }
+
+    public IMethodReference Declarer
+    {
+        get { return this.declarer; }
+    }
+
+    public int SequenceNumber
+    {
+        get { return this.sequenceNumber; }
+    }
+
+    public bool Equals( ThrowLocation other )
+    {
+        return other != null && other.sequenceNumber == this.sequenceNumber && object.Equals( other.declarer, this.declarer );
+    }
+
+    public override bool Equals( object obj )
+    {
+        return Equals( obj as ThrowLocation );
+    }
+
+    public override int GetHashCode()
+    {
+        return ( this.declarer == null ? 0 : this.declarer.GetHashCode() ) ^ this.sequenceNumber;
+    }
 }

@@ -270,7 +270,7 @@ internal sealed class TypeVariable : IVariable
     CreateValue()
     {
         ObjectValueSet valueSet = new ObjectValueSet(this);
-        valueSet.Nullability = 2;
+        valueSet.Nullability = NullabilityState.NotNull;
         valueSet.FiniteTypes = false;
         valueSet.SetKeyPresence( "ThisPointerKey", 0 );
         return valueSet;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 
-class GenericMethodInstance : ImportedMethodModel, IGenericDefinition<IMethodReference>, IGenericType<IMethodReference>, IDerivedFrom<IMethodReference>, IMethodImplementation {
+class GenericMethodInstance : ImportedMethodModel, IMethodReference, IGenericDefinition<IMethodReference>, IGenericType<IMethodReference>, IDerivedFrom<IMethodReference>, IMethodImplementation {
 	readonly Dictionary<IType, IType> typeBindings;
 	ICodeSequence sequence;
 	List<IVariable> localVariables;
@@ -13,6 +13,59 @@ class GenericMethodInstance : ImportedMethodModel, IGenericDefinition<IMethodRef
 	public GenericMethodInstance(MethodDefinition definition, ITypeResolver resolver, CecilClass type)
 		: base(definition, resolver, type) {
 		this.isGeneric = true;
+	}
+
+	// An instance with the method's type parameters given: each parameter, keyed by its position,
+	// is bound to the argument at the same place. The instance itself is no longer generic.
+	public GenericMethodInstance(GenericMethodInstance definition, IEnumerable<IType> parameters)
+		: base(definition.cecilMethod, definition.resolver, definition.declaringType) {
+		this.genericDefinition = definition;
+		this.typeBindings = new Dictionary<IType, IType>();
+		IEnumerator<IType> argument = parameters.GetEnumerator();
+		foreach (GenericParameter parameter in definition.cecilMethod.GenericParameters) {
+			if (!argument.MoveNext())
+				break;
+			this.typeBindings[new GenericMethodParameter(parameter.Name, parameter.Position)] = argument.Current;
+		}
+	}
+
+	// An instance with the bindings already made (InstanceByBindingTypes rebinds an instance's values).
+	public GenericMethodInstance(GenericMethodInstance definition, IDictionary<IType, IType> bindings)
+		: base(definition.cecilMethod, definition.resolver, definition.declaringType) {
+		this.genericDefinition = definition;
+		this.typeBindings = new Dictionary<IType, IType>(bindings);
+	}
+
+	// Instances of one generic method with other type arguments are other methods, e.g.
+	// Create<int>() and Create<string>(): the bindings take part in equality.
+	public new bool Equals(IMethodReference method) {
+		if (!base.Equals(method))
+			return false;
+		GenericMethodInstance other = method as GenericMethodInstance;
+		Dictionary<IType, IType> otherBindings = other == null ? null : other.typeBindings;
+		if (this.typeBindings == null || otherBindings == null)
+			return this.typeBindings == otherBindings;
+		if (this.typeBindings.Count != otherBindings.Count)
+			return false;
+		foreach (KeyValuePair<IType, IType> binding in this.typeBindings) {
+			IType otherValue;
+			if (!otherBindings.TryGetValue(binding.Key, out otherValue) || !binding.Value.Equals(otherValue))
+				return false;
+		}
+		return true;
+	}
+
+	public override bool Equals(object obj) {
+		return Equals(obj as IMethodReference);
+	}
+
+	public override int GetHashCode() {
+		int code = base.GetHashCode();
+		if (this.typeBindings != null) {
+			foreach (IType value in this.typeBindings.Values)
+				code ^= value.GetHashCode();
+		}
+		return code;
 	}
 
 	public override bool IsGeneric {
@@ -71,14 +124,14 @@ class GenericMethodInstance : ImportedMethodModel, IGenericDefinition<IMethodRef
 				return this.sequence;
 			if (this.typeBindings == null)
 				return (ICodeSequence) null;
-			MethodBody body = this.ne.Body;
+			MethodBody body = this.cecilMethod.Body;
 			if (body != null) {
 				if (this.localVariables == null) {
 					this.localVariables = new List<IVariable>();
 					foreach (VariableDefinition variableDefinition in body.Variables)
-						this.localVariables.Add((IVariable) new LocalVariable(CecilClass.ResolveType(variableDefinition.VariableType, this.nf)));
+						this.localVariables.Add((IVariable) new LocalVariable(CecilClass.ResolveType(variableDefinition.VariableType, this.resolver)));
 				}
-				this.sequence = (ICodeSequence) new MethodBodyReader(this, body, this.Parameters, this.localVariables, this.ReturnType, this.nf);
+				this.sequence = (ICodeSequence) new MethodBodyReader(this, body, this.Parameters, this.localVariables, this.ReturnType, this.resolver);
 				this.sequence.TypeBindings = this.typeBindings;
 			}
 			return this.sequence;
@@ -93,7 +146,7 @@ class GenericMethodInstance : ImportedMethodModel, IGenericDefinition<IMethodRef
 
 	public int NumberOfTypeParameters {
 		get {
-			return this.ne.GenericParameters.Count;
+			return this.cecilMethod.GenericParameters.Count;
 		}
 	}
 

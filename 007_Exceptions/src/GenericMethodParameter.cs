@@ -121,6 +121,18 @@ sealed class GenericMethodParameter : IGenericType<IType>, IBindableType, IType,
         }
     }
 
+    public bool IsSealed {
+        get { return false; }
+    }
+
+    public bool IsInterface {
+        get { return false; }
+    }
+
+    public bool IsAbstract {
+        get { return false; }
+    }
+
     public AccessModifier Access {
         get { return AccessModifier.Public; }
     }

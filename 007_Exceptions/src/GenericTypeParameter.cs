@@ -131,6 +131,18 @@ sealed class GenericTypeParameter : IGenericType<IType>, IBindableType, IType, I
         }
     }
 
+    public bool IsSealed {
+        get { return false; }
+    }
+
+    public bool IsInterface {
+        get { return false; }
+    }
+
+    public bool IsAbstract {
+        get { return false; }
+    }
+
     public AccessModifier Access {
         get { return AccessModifier.Public; }
     }

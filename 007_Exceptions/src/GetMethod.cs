@@ -18,7 +18,7 @@ sealed internal class GetMethod : ArrayMethodBase
 
     public override IType ReturnType
     {
-        get { return arrayType.ElementType; }
+        get { return arrayType.ArrayOf; }
     }
 
     public override IEnumerable<IVariable> Parameters
@@ -26,8 +26,8 @@ sealed internal class GetMethod : ArrayMethodBase
         get
         {
             // A rank-3 array gets three int32 index parameters, numbered 0 to 2.
-            IVariable[] parameters = new IVariable[arrayType.Rank];
-            for (int i = 0; i < arrayType.Rank; i++)
+            IVariable[] parameters = new IVariable[arrayType.Dimensions];
+            for (int i = 0; i < arrayType.Dimensions; i++)
             {
                 parameters[i] = new ArrayIndexParameter(i, int32Type);
             }

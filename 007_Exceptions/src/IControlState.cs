@@ -336,7 +336,7 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
             if (threadReturnValue == null)
             {
                 threadReturnValue = new ObjectValueSet(
-                    new MemberWrapper(Defaults.GetObjectType()));
+                    new TypeVariable(Defaults.GetObjectType()));
                 threadReturnValue.Store(newReturnValue);
             }
             else
@@ -595,7 +595,7 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
                 IValueSet value = null;
                 for (int i = 0; i < exceptionList.Count; ++i)
                 {
-                    IValueSet exceptionValue = exceptionList[i].Value;
+                    IValueSet exceptionValue = exceptionList[i].ThrownValues;
                     if (exceptionValue.FiniteTypes)
                     {
                         if (value == null)
@@ -635,9 +635,9 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
             {
                 exceptionListWasEmpty = false;
                 System.Collections.Generic.List<ExceptionValue> exceptionsForValue;
-                if (!groupedException.TryGetValue(exceptionThrow.Value, out exceptionsForValue))
+                if (!groupedException.TryGetValue(exceptionThrow.ThrownValues, out exceptionsForValue))
                 {
-                    exceptionsForValue = groupedException[exceptionThrow.Value] =
+                    exceptionsForValue = groupedException[exceptionThrow.ThrownValues] =
                         new System.Collections.Generic.List<ExceptionValue>();
                 }
                 exceptionsForValue.Add(exceptionThrow);
@@ -772,7 +772,7 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
                         foreach (ExceptionValue catchAllValue in catchAll)
                         {
                             stateKeyForUnhandledValues.Append("-");
-                            stateKeyForUnhandledValues.Append(catchAllValue.Value.SequenceNumber);
+                            stateKeyForUnhandledValues.Append(catchAllValue.ThrownBy == null ? -1 : catchAllValue.ThrownBy.SequenceNumber);
                         }
                         string stateKeyString = stateKeyForUnhandledValues.ToString();
 
@@ -823,11 +823,11 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
 
     public void ThrowException(ExceptionValue exception, bool unhandled)
     {
-        if (exception.GetMethod() == null || exception.CodePoint == null)
+        if (exception.GetMethod() == null || exception.ThrownBy == null)
         {
             exception = new ExceptionValue(exception,
                 exception.GetMethod() ?? stateDelegate.MethodSignature,
-                exception.CodePoint ?? stateDelegate.CurrentCodePoint);
+                exception.ThrownBy ?? stateDelegate.CurrentCodePoint);
         }
         Fork().InternalThrow(exception, unhandled);
     }
@@ -837,17 +837,17 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
         // Normally the "CodeBlocksForException" function is used to work out how the code will react
         // to an exception, by working out which code blocks will catch the exception.
         bool mightBeUnhandled = true;
-        IValueSet unhandledValues = exception.Value;
+        IValueSet unhandledValues = exception.ThrownValues;
 
         IControlState currentEdge = this;
         IDataFlowState dataAfterEntry = stateDelegate.DataStateBefore.CreateFollowingState();
 
         if (!unhandled)
         {
-            dataAfterEntry.Store(ValueKeys.ExceptionVariable(), exception.Value);
+            dataAfterEntry.Store(ValueKeys.ExceptionVariable(), exception.ThrownValues);
 
             System.Collections.Generic.IEnumerable<BlockValuePair> blocks =
-                CodeBlocksForException(exception.Value, out mightBeUnhandled, out unhandledValues);
+                CodeBlocksForException(exception.ThrownValues, out mightBeUnhandled, out unhandledValues);
             if (blocks != null)
             {
                 foreach (BlockValuePair activeBlock in blocks)
@@ -862,7 +862,7 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
         if (mightBeUnhandled)
         {
             ExceptionValue unhandledException = exception;
-            if (unhandledValues != exception.Value)
+            if (unhandledValues != exception.ThrownValues)
             {
                 unhandledException = new ExceptionValue(exception, unhandledValues);
             }
@@ -903,7 +903,7 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
                     // final values
                     if (finallyBlock != null)
                     {
-                        string stateKeyString = "unhandled-" + unhandledException.Value.SequenceNumber;
+                        string stateKeyString = "unhandled-" + unhandledException.ThrownBy.SequenceNumber;
                         
                         ExitRouter output = new ExitRouter(this,
                             dataAfterEntry.CreateFollowingState(),

@@ -18,6 +18,8 @@ internal interface ITypeResolver {
     string CoreAssembly { get; }
     string PdbFilenameForAssemblyName (string assemblyName);
     
+    IType ValueType (TypeCategory category);
+    
     IOptions Options { get; }
     
     event AssemblyLoadedHandler AssemblyLoaded;

@@ -37,5 +37,7 @@ internal interface IValueSet : ICopyable<IValueSet> {
     
     void ClearKeys ();
     
+    void SetKeyPresence (object key, Presence isPresent);
+    
     bool ValuesEqualTo (IValueSet compareTo);
 }

@@ -40,7 +40,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
     public virtual IType ReturnType {
         get {
             if (returns == null)
-                returns = CecilClass.ResolveType(cecilMethod.ReturnType.ReturnType, resolver);
+                returns = CecilClass.ResolveType(cecilMethod.ReturnType, resolver);
             
             // A TypeCatalog result is cached but still reported as null, the same as an unresolved
             // type. ToString prints null as void.
@@ -149,7 +149,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
             // A newslot method starts a fresh virtual slot, so the declaring type's table is
             // consulted only for methods that may reuse an inherited slot.
             if (!cecilMethod.IsNewSlot)
-                myOverrides = declaringType.Definition();
+                myOverrides = declaringType.Overrides();
 
             if ((cecilMethod.Overrides != null && cecilMethod.Overrides.Count > 0) || myOverrides != null) {
                 overrides = new List<IMethodReference>(cecilMethod.Overrides.Count);
@@ -225,6 +225,18 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
         get { return false; }
     }
 
+    internal bool HasExplicitOverrides {
+        get { return cecilMethod.HasOverrides; }
+    }
+
+    public bool IsAbstract {
+        get { return cecilMethod.IsAbstract; }
+    }
+
+    public bool IsStatic {
+        get { return cecilMethod.IsStatic; }
+    }
+
     /// <summary>
     /// Returns the same field as MemberOf, but under the shared lock.
     /// </summary>
@@ -254,7 +266,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
     #region ISymbolTokenHolder Members
 
     public uint? SymbolToken {
-        get { return cecilMethod.MetadataToken.ToUInt(); }
+        get { return cecilMethod.MetadataToken.ToUInt32(); }
     }
 
     #endregion

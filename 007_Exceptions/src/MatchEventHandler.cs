@@ -1,1 +1,1 @@
-internal delegate void MatchEventHandler (object o, MatchEventArgs e);
+internal delegate void MatchEventHandler (object o, CodeBlockModelControlFlowEventArgs e);

@@ -61,11 +61,11 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                 containingBlock = null;
             }
 
-            switch (handler.Type)
+            switch (handler.HandlerType)
             {
                 case ExceptionHandlerType.Catch:
                     {
-                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, handler.TryEnd.Offset);
+                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, EndOffset(handler.TryEnd));
 
                         if (containingBlock != null)
                         {
@@ -75,13 +75,13 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                         containingBlock = newBlock;
                         controlBlocks[handler.TryStart.Offset] = containingBlock;
 
-                        containingBlock.AddCatchBlock(handler.HandlerStart.Offset, handler.HandlerEnd.Offset,
+                        containingBlock.AddCatchBlock(handler.HandlerStart.Offset, EndOffset(handler.HandlerEnd),
                                                       CecilClass.ResolveType(handler.CatchType, this.typeResolver));
                         break;
                     }
                 case ExceptionHandlerType.Filter:
                     {
-                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, handler.TryEnd.Offset);
+                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, EndOffset(handler.TryEnd));
 
                         if (containingBlock != null)
                         {
@@ -91,13 +91,13 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                         containingBlock = newBlock;
                         controlBlocks[handler.TryStart.Offset] = containingBlock;
 
-                        containingBlock.AddFilteredCatchBlock(handler.HandlerStart.Offset, handler.HandlerEnd.Offset,
-                                                              handler.FilterStart.Offset, handler.FilterEnd.Offset);
+                        containingBlock.AddFilteredCatchBlock(handler.HandlerStart.Offset, EndOffset(handler.HandlerEnd),
+                                                              handler.FilterStart.Offset, handler.HandlerStart.Offset);
                         break;
                     }
                 case ExceptionHandlerType.Fault:
                     {
-                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, handler.TryEnd.Offset);
+                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, EndOffset(handler.TryEnd));
 
                         if (containingBlock != null)
                         {
@@ -107,7 +107,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                         containingBlock = newBlock;
                         controlBlocks[handler.TryStart.Offset] = containingBlock;
 
-                        HandlerBlock faultBlock = new HandlerBlock(handler.HandlerStart.Offset, handler.HandlerEnd.Offset);
+                        HandlerBlock faultBlock = new HandlerBlock(handler.HandlerStart.Offset, EndOffset(handler.HandlerEnd));
 
                         faultBlock.Owner = containingBlock;
 
@@ -116,7 +116,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                     }
                 case ExceptionHandlerType.Finally:
                     {
-                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, handler.TryEnd.Offset);
+                        TryBlock newBlock = new TryBlock(handler.TryStart.Offset, EndOffset(handler.TryEnd));
 
                         if (containingBlock != null)
                         {
@@ -126,7 +126,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                         containingBlock = newBlock;
                         controlBlocks[handler.TryStart.Offset] = containingBlock;
 
-                        HandlerBlock finallyBlock = new HandlerBlock(handler.HandlerStart.Offset, handler.HandlerEnd.Offset);
+                        HandlerBlock finallyBlock = new HandlerBlock(handler.HandlerStart.Offset, EndOffset(handler.HandlerEnd));
 
                         finallyBlock.Owner = containingBlock;
 
@@ -135,6 +135,20 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
                     }
             }
         }
+    }
+
+    /// <summary>
+    /// Cecil leaves the end of a region null when it runs to the end of the body.
+    /// </summary>
+    private int EndOffset(Instruction end)
+    {
+        if (end != null)
+        {
+            return end.Offset;
+        }
+
+        Instruction last = methodBody.Instructions[methodBody.Instructions.Count - 1];
+        return last.Offset + last.GetSize();
     }
 
     private IType FixTypeReferenceUsingBindings(TypeReference typeReference)
@@ -280,7 +294,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
 
     private ICodePoint STArg(ParameterReference arg, Instruction instruction)
     {
-        return new DestinationStep(instruction.Offset, instruction.Next.Offset, FixVariableUsingBindings(GetArgumentInternal(arg.Sequence)));
+        return new DestinationStep(instruction.Offset, instruction.Next.Offset, FixVariableUsingBindings(GetArgumentInternal(arg.Index + 1)));
     }
 
     private ICodePoint STLoc(int index, Instruction instruction)
@@ -342,11 +356,11 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
             break;
 
         case Code.Mkrefany:
-            block = new SizedValueNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.TypedReference));
+            block = new ResultNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.TypedReference));
             break;
 
         case Code.Refanyval:
-            block = new ConvertNode(instruction.Offset, instruction.Next.Offset, CecilClass.ResolveType((TypeReference)instruction.Operand, typeResolver), typeResolver.ValueType(TypeCategory.NativeInt));
+            block = new ResultNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.NativeInt));
             break;
 
         case Code.Ldstr:
@@ -379,12 +393,12 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
 
         case Code.Ldarg_S:
         case Code.Ldarg:
-            block = new LoadSequence(instruction.Offset, instruction.Next.Offset, GetArgumentInternal(((ParameterReference)instruction.Operand).Sequence), UnspecifiedVariable.GetInstance());
+            block = new LoadSequence(instruction.Offset, instruction.Next.Offset, GetArgumentInternal(((ParameterReference)instruction.Operand).Index + 1), UnspecifiedVariable.GetInstance());
             break;
 
         case Code.Ldarga_S:
         case Code.Ldarga:
-            block = new VariableLoadNode(instruction.Offset, instruction.Next.Offset, GetArgumentInternal(((ParameterReference)instruction.Operand).Sequence));
+            block = new VariableLoadNode(instruction.Offset, instruction.Next.Offset, GetArgumentInternal(((ParameterReference)instruction.Operand).Index + 1));
             break;
 
         case Code.Ldloc_0:
@@ -631,6 +645,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
         case Code.Stfld:
             block = new FieldStoreStep(instruction.Offset, instruction.Next.Offset,
                 (IAddressable)FixVariableUsingBindings((IVariable)FieldHelper.VariableForReference((FieldReference)instruction.Operand, typeResolver)));
+            ((FieldStoreStep)block).SetNullReferenceType(nullReferenceExceptionType);
             break;
 
         case Code.Stsfld:
@@ -816,13 +831,13 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
             break;
 
         case Code.Cgt_Un:
-            block = new CompareResultNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.Int32));
+            block = new CompareNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.Int32), false);
             break;
 
         case Code.Cgt:
         case Code.Clt:
         case Code.Clt_Un:
-            block = new BranchCompareNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.Int32));
+            block = new ResultNode(instruction.Offset, instruction.Next.Offset, typeResolver.ValueType(TypeCategory.Int32), 2);
             break;
 
         case Code.Throw:
@@ -830,7 +845,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
             break;
 
         case Code.Rethrow:
-            block = new ExitNode(instruction.Offset);
+            block = new ThrowSequence(instruction.Offset, ReferenceVariable.GetInstance());
             break;
 
         case Code.Br_S:
@@ -953,7 +968,7 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
         case Code.Calli:
             {
                 CallSite callSite = (CallSite)instruction.Operand;
-                block = new IndirectCallNode(instruction.Offset, instruction.Next.Offset, callSite.Parameters.Count + (callSite.HasThis ? 1 : 0), FixTypeReferenceUsingBindings(callSite.ReturnType.ReturnType));
+                block = new IndirectCallNode(instruction.Offset, instruction.Next.Offset, callSite.Parameters.Count + (callSite.HasThis ? 1 : 0), FixTypeReferenceUsingBindings(callSite.ReturnType));
                 break;
             }
 
@@ -982,13 +997,13 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
             }
 
         case Code.Ret:
-            if (returnType != null && !returnType.Equals(TypeCatalog.VoidType()))
+            if (returnType != null && !returnType.Equals(TypeCatalog.GetInstance()))
             {
-                block = new ReturnValueNode(instruction.Offset);
+                block = new ReturnStep(instruction.Offset);
             }
             else
             {
-                block = new ReturnNode(instruction.Offset, null);
+                block = new ReturnStep(instruction.Offset, null);
             }
             break;
 
@@ -1020,9 +1035,9 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
         if (controlBlocks.TryGetValue(block.SequenceNumber, out controlBlock))
         {
             TryBlock deepest = controlBlock;
-            while (deepest.GetBody() is TryBlock)
+            while (deepest.Body is TryBlock)
             {
-                deepest = (TryBlock)deepest.GetBody();
+                deepest = (TryBlock)deepest.Body;
             }
 
             deepest.SetBody(block);

@@ -15,7 +15,7 @@ internal sealed class MethodImplementation : ImportedMethodModel, IMethodImpleme
     {
         get
         {
-            var body = memberDefinition.Body;
+            var body = cecilMethod.Body;
             try
             {
                 if (body != null)
@@ -24,22 +24,22 @@ internal sealed class MethodImplementation : ImportedMethodModel, IMethodImpleme
                     {
                         variables = new List<IVariable>();
                         foreach (VariableDefinition variable in body.Variables)
-                            variables.Add(new LocalVariable(CecilClass.ResolveType(variable.VariableType, reader)));
+                            variables.Add(new LocalVariable(CecilClass.ResolveType(variable.VariableType, resolver)));
                     }
 
-                    var sequenceEnumerator = new MethodBodyReader(this, body, Parameters, variables, ReturnType, reader);
+                    var sequenceEnumerator = new MethodBodyReader(this, body, Parameters, variables, ReturnType, resolver);
 
                     return sequenceEnumerator;
                 }
-                if (memberDefinition.IsInternalCall || memberDefinition.IsPInvokeImpl)
-                    return new MethodSignature2(Parameters, ReturnType, reader);
-                if (!memberDefinition.IsAbstract)
-                    return new MethodSignature2(Parameters, ReturnType, reader);
+                if (cecilMethod.IsInternalCall || cecilMethod.IsPInvokeImpl)
+                    return new MethodSignature2(Parameters, ReturnType, resolver);
+                if (!cecilMethod.IsAbstract)
+                    return new MethodSignature2(Parameters, ReturnType, resolver);
                 return null;
             }
             finally
             {
-                memberDefinition.Body = null;
+                cecilMethod.Body = null;
             }
         }
     }
@@ -48,7 +48,7 @@ internal sealed class MethodImplementation : ImportedMethodModel, IMethodImpleme
     {
         get
         {
-            if (memberDefinition.IsAbstract)
+            if (cecilMethod.IsAbstract)
                 return false;
             return true;
         }

@@ -160,7 +160,15 @@ internal sealed class MethodInstantiation : IMethodReference, IMethodImplementat
 
     public MethodFlags Flags
     {
-        get { return wrappedMethodInfo.Flags; }
+        get
+        {
+            // Only the Cecil-read models and other instantiations carry flags.
+            ImportedMethodModel imported = wrappedMethodInfo as ImportedMethodModel;
+            if (imported != null)
+                return imported.Flags;
+            MethodInstantiation instantiation = wrappedMethodInfo as MethodInstantiation;
+            return instantiation != null ? instantiation.Flags : MethodFlags.NONE;
+        }
     }
 
     public IEnumerable<IMethodReference> Overrides
@@ -373,6 +381,24 @@ internal sealed class MethodInstantiation : IMethodReference, IMethodImplementat
         {
             IClassMethod icm = baseMethodInfo as IClassMethod;
             return (icm != null && icm.IsGeneric);
+        }
+    }
+
+    public bool IsAbstract
+    {
+        get
+        {
+            IClassMethod icm = wrappedMethodInfo as IClassMethod;
+            return (icm != null && icm.IsAbstract);
+        }
+    }
+
+    public bool IsStatic
+    {
+        get
+        {
+            IClassMethod icm = wrappedMethodInfo as IClassMethod;
+            return (icm != null && icm.IsStatic);
         }
     }
 

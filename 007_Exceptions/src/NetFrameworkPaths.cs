@@ -15,7 +15,20 @@ internal sealed class NetFrameworkPaths {
 	
 	[System.Runtime.CompilerServices.SpecialName]
 	private static string WindowsDirectory () {
+		// Off Windows (SYSTEMROOT unset, e.g. under Mono) the framework folders are those of the
+		// running framework: its parent folder holds them all (e.g. /usr/lib/mono: 4.5, gac).
+		if (Environment.GetEnvironmentVariable ("SYSTEMROOT") == null)
+			return Path.GetDirectoryName (RuntimeEnvironment.GetRuntimeDirectory ().TrimEnd (Path.DirectorySeparatorChar));
 		return Path.Combine (Path.Combine (Environment.GetEnvironmentVariable ("SYSTEMROOT"), "Microsoft.NET"), "Framework");
+	}
+	
+	// The running framework's folder and its Facades folder, where one exists.
+	private static string[] RunningFrameworkDirectories () {
+		string runtime = RuntimeEnvironment.GetRuntimeDirectory ();
+		string facades = Path.Combine (runtime, "Facades");
+		if (Directory.Exists (facades))
+			return new string[] { runtime, facades };
+		return new string[] { runtime };
 	}
 	
 	[System.Runtime.CompilerServices.SpecialName]
@@ -47,6 +60,10 @@ internal sealed class NetFrameworkPaths {
 	}
 	
 	public static IEnumerable<string> GetFrameworkDirectories (NetFrameworkVersion version) {
+		// Without SYSTEMROOT (not Windows) only the running framework is installed: it stands in
+		// for every version.
+		if (Environment.GetEnvironmentVariable ("SYSTEMROOT") == null && version != NetFrameworkVersion.NoFramework && version != NetFrameworkVersion.Unknown)
+			return RunningFrameworkDirectories ();
 		switch (version) {
 			case NetFrameworkVersion.Net10:
 				return new string[] { Path.Combine (WindowsDirectory (), "v1.0.3705") };
@@ -105,7 +122,7 @@ internal sealed class NetFrameworkPaths {
 						return GetFrameworkDirectories (NetFrameworkVersion.Net20);
 				}
 				
-				return new string[] { RuntimeEnvironment.GetRuntimeDirectory () };
+				return RunningFrameworkDirectories ();
 			
 			
 			case NetFrameworkVersion.NoFramework:

@@ -1,1 +1,1 @@
-internal delegate void NodeEventHandler (object o, ResultEventArgs e);
+internal delegate void NodeEventHandler (object o, CodeBlockModelDataFlowEventArgs e);

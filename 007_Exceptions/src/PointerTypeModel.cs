@@ -147,6 +147,26 @@ internal sealed class PointerTypeModel : IBindableType, IType, IClass, IDescribe
     }
 
     // Properties: IClass
+    public bool IsSealed
+    {
+        get { return true; }
+    }
+
+    public bool IsInterface
+    {
+        get { return false; }
+    }
+
+    public bool IsAbstract
+    {
+        get { return false; }
+    }
+
+    public bool IsGeneric
+    {
+        get { return false; }
+    }
+
     public AccessModifier Access
     {
         get

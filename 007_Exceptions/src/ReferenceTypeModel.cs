@@ -150,6 +150,26 @@ internal sealed class ReferenceTypeModel : IBindableType, IType, IClass, IDescri
 	}
 
 	// Properties
+	public bool IsSealed
+	{
+		get { return true; }
+	}
+
+	public bool IsInterface
+	{
+		get { return false; }
+	}
+
+	public bool IsAbstract
+	{
+		get { return false; }
+	}
+
+	public bool IsGeneric
+	{
+		get { return false; }
+	}
+
 	public AccessModifier Access
 	{
 		get

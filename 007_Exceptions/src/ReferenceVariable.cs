@@ -33,7 +33,7 @@ internal sealed class ReferenceVariable : IVariable
     {
         get
         {
-            return ObjectTypeFallback.a();
+            return ObjectTypeFallback.GetInstance();
         }
     }
 

@@ -665,6 +665,11 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
   {
     get
     {
+      if (m_exceptionsAtPosition == null)
+      {
+        AnalyseAll();
+      }
+
       if (m_thrownExceptions == null)
       {
         m_thrownExceptions = new List<ExceptionValue>();
@@ -679,7 +684,7 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
             continue;
           }
 
-          IEnumerable<ExceptionValue> thrown = info.followUpControlState.Exceptions;
+          IEnumerable<ExceptionValue> thrown = info.followUpControlState.ExceptionsThrown;
           if (thrown == null)
           {
             continue;
@@ -692,10 +697,10 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
               continue;
             }
 
-            if (!byValue.TryGetValue(exception.Value, out List<ExceptionValue> group))
+            if (!byValue.TryGetValue(exception.ThrownValues, out List<ExceptionValue> group))
             {
               group = new List<ExceptionValue>();
-              byValue[exception.Value] = group;
+              byValue[exception.ThrownValues] = group;
             }
 
             group.Add(exception);
@@ -709,7 +714,7 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
         {
           foreach (ExceptionValue exception in group)
           {
-            IValueSet value = exception.Value;
+            IValueSet value = exception.ThrownValues;
             if (value.FiniteTypes)
             {
               if (combined == null)
@@ -759,7 +764,7 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
         foreach (int sequenceNumber in m_returnsAtPosition.Keys)
         {
           SequenceState info = GetSequenceState(sequenceNumber);
-          IValueSet returned = info.followUpControlState.GetReferenceValues();
+          IValueSet returned = info.followUpControlState.ReturnValueThrown;
           if (returned == null)
           {
             continue;
@@ -779,7 +784,7 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
 
         if (m_returnValues != null)
         {
-          m_returnValues.SetKeyPresence("WillBeRefined", 2);
+          m_returnValues.SetKeyPresence("WillBeRefined", Presence.Possible);
         }
       }
 
@@ -825,6 +830,14 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
     {
       // A custom sequence counts as an ordinary successor here; its custom states are not used.
       this.AddFollowingSequenceNumbers(new int[] { sequenceNumber });
+    }
+
+    /// <summary>
+    /// Successors recorded from here still belong to the same point.
+    /// </summary>
+    public IControlState CreateFollowingState()
+    {
+      return this;
     }
 
     public void EnterCodeBlock(ICodeBlock block)

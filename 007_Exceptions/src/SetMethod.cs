@@ -34,13 +34,13 @@ sealed internal class SetMethod : ArrayMethodBase
         {
             // One slot beyond the indices holds the value; rank 2 gives indices 0 and 1, then the
             // value at position 2.
-            IVariable[] parameters = new IVariable[arrayType.Rank + 1];
-            for (int i = 0; i < arrayType.Rank; i++)
+            IVariable[] parameters = new IVariable[arrayType.Dimensions + 1];
+            for (int i = 0; i < arrayType.Dimensions; i++)
             {
                 parameters[i] = new ArrayIndexParameter(i, int32Type);
             }
             // The value parameter is typed with the element type, not int32.
-            parameters[arrayType.Rank] = new ArrayIndexParameter(arrayType.Rank, arrayType.ElementType);
+            parameters[arrayType.Dimensions] = new ArrayIndexParameter(arrayType.Dimensions, arrayType.ArrayOf);
             return parameters;
         }
     }

@@ -148,14 +148,14 @@ internal sealed partial class SignatureCache
 
 	private static bool IsStorable(ExceptionValue exception, ITypeResolver resolver, string assemblyName)
 	{
-		if (!IsStorable(exception.GetValue(), resolver, assemblyName))
+		if (!IsStorable(exception.ThrownValues, resolver, assemblyName))
 		{
 			return false;
 		}
 
-		if (exception.GetSourceExceptions() != null)
+		if (exception.Sources != null)
 		{
-			foreach (ExceptionValue source in exception.GetSourceExceptions())
+			foreach (ExceptionValue source in exception.Sources)
 			{
 				if (source.GetMethod() == null || source.GetMethod().Equals(exception.GetMethod()))
 				{
@@ -527,7 +527,7 @@ internal sealed partial class SignatureCache
 			}
 
 			List<ExceptionValue> exceptions = new List<ExceptionValue>(information.Exceptions);
-			if (exceptions.Count == 1 && exceptions[0].GetMethod().Equals(call.GetMethod()) && exceptions[0].GetSourceExceptions() != null)
+			if (exceptions.Count == 1 && exceptions[0].GetMethod().Equals(call.GetMethod()) && exceptions[0].Sources != null)
 			{
 				exceptions = new List<ExceptionValue>(information.Exceptions);
 			}
@@ -697,7 +697,7 @@ internal sealed partial class SignatureCache
 			int hash = finiteTypes.GetHashCode();
 			hash = 29 * hash + (possibleTypes != null ? possibleTypes.GetHashCode() : 0);
 			hash = 29 * hash + (interfaces != null ? interfaces.GetHashCode() : 0);
-			hash = 29 * hash + baseSet.GetHashCode();
+			hash = 29 * hash + (baseSet != null ? baseSet.GetHashCode() : 0);
 			return hash;
 		}
 	}
@@ -793,18 +793,18 @@ internal sealed partial class SignatureCache
 
 		public ExceptionNode(ExceptionValue ex, SignatureCache cache)
 		{
-			valueSet = new IControlFlowState(ex.GetValue(), cache);
+			valueSet = new IControlFlowState(ex.ThrownValues, cache);
 			sequenceNumber = -2147483647;
-			if (ex.GetCodePoint() != null)
+			if (ex.ThrownBy != null)
 			{
-				sequenceNumber = ex.GetCodePoint().SequenceNumber;
+				sequenceNumber = ex.ThrownBy.SequenceNumber;
 			}
 
-			if (ex.GetSourceExceptions() != null)
+			if (ex.Sources != null)
 			{
 				childNodes = new List<ExceptionNode>();
 				childKeys = new List<MethodKey>();
-				foreach (ExceptionValue source in ex.GetSourceExceptions())
+				foreach (ExceptionValue source in ex.Sources)
 				{
 					if (source.GetMethod() == null || source.GetMethod().Equals(ex.GetMethod()))
 					{

@@ -325,6 +325,28 @@ internal class StackedValueSet : IValueSet, ICopyable<IValueSet>
 	}
 	#endregion
 
+	/// <summary>
+	/// Equal when both stacks hold equal values frame by frame; an empty stack equals an empty stack.
+	/// </summary>
+	public bool ValuesEqualTo (IValueSet compareTo)
+	{
+		var other = compareTo as StackedValueSet;
+		if (other == null) {
+			return CallStack.Count > 0 && CallStack.Peek ().ValuesEqualTo (compareTo);
+		}
+		if (other.CallStack.Count != CallStack.Count) {
+			return false;
+		}
+		var mine = CallStack.ToArray ();
+		var theirs = other.CallStack.ToArray ();
+		for (int i = 0; i < mine.Length; i++) {
+			if (!mine [i].ValuesEqualTo (theirs [i])) {
+				return false;
+			}
+		}
+		return true;
+	}
+
 	#region Call stack depth
 	public int CallStackDepth {
 		get {

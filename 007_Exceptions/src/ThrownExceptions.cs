@@ -31,9 +31,9 @@ internal sealed class ThrownExceptions : IThrownExceptions
         {
             foreach (ExceptionValue v in unhandledExceptions)
             {
-                if (v.Values.FiniteTypes)
+                if (v.ThrownValues.FiniteTypes)
                 {
-                    foreach (IType type in v.Values.GetPossibleTypes(typeProvider))
+                    foreach (IType type in v.ThrownValues.GetPossibleTypes(typeProvider))
                     {
                         IClass exceptionClass = type as IClass;
                         if (exceptionClass == null)
@@ -53,7 +53,7 @@ internal sealed class ThrownExceptions : IThrownExceptions
                 }
                 else
                 {
-                    IClass exceptionClass = v.Values.BaseType as IClass;
+                    IClass exceptionClass = v.ThrownValues.BaseType as IClass;
                     if (exceptionClass == null) continue;
                     ExceptionPath path = new ExceptionPath(v, exceptionClass, typeProvider);
                     if (v.Source == null)

@@ -420,26 +420,26 @@ throw new AlgorithmNotUnderstoodException( Strs.ExceptionMessages.LeaveInstructi
 if( mCanLeaveMethod )
 {
 ExitRouter exited = new ExitRouter( controlState, stateAfterDataFlow, SequenceNumber );
-while( exited.CurrentBlock != null )
+while( exited.TryBlockCatchPassControlState != null )
 {
-if( exited.CurrentBlock.FinalSequenceNumber > mLeaveTo &&
-exited.CurrentBlock.EntrySequenceNumber <= mLeaveTo )
+if( exited.TryBlockCatchPassControlState.FinalSequenceNumber > mLeaveTo &&
+exited.TryBlockCatchPassControlState.EntrySequenceNumber <= mLeaveTo )
 {
 break;
 }
-exited.ExitCurrentBlock( "leave-" + SequenceNumber, true );
+exited.TryBlockCatchPassStep( "leave-" + SequenceNumber, true );
 }
-if( exited.CurrentControlState != null )
+if( exited.TryBlockCatchPassEdge != null )
 {
 if( currentBlock != null &&
 currentBlock.EntrySequenceNumber <= mLeaveTo &&
 currentBlock.FinalSequenceNumber > mLeaveTo )
 {
-exited.CurrentControlState.EnterCodeBlock( currentBlock );
+exited.TryBlockCatchPassEdge.EnterCodeBlock( currentBlock );
 }
-exited.CurrentControlState.AddFollowingSequenceNumbers( new List<Int32>( ) { mLeaveTo } );
+exited.TryBlockCatchPassEdge.AddFollowingSequenceNumbers( new List<Int32>( ) { mLeaveTo } );
 }
-exited.Playback( );
+exited.TryBlockCatchPassFinish( );
 }
 else
 {
@@ -508,6 +508,14 @@ get
 return mStoreTo;
 }
 }
+public void ModelDataFlow( IDataFlowState dataState )
+{
+IValueSet value = dataState.Load( mLoadFrom );
+if( mStoreTo != null )
+{
+dataState.Store( mStoreTo, value );
+}
+}
 }
 
 internal sealed partial class NewObjectSequence : JumpStep, ICodePoint
@@ -519,14 +527,14 @@ public NewObjectSequence( Int32 sequenceNumber, Int32 nextSequence, IType newTyp
 : this( sequenceNumber, nextSequence, newType, store, true )
 {
 }
-public Presence Owner
+public IntegralState Owner
 {
 get
 {
 return mOwner;
 }
 }
-public void SetOwner( Presence owner )
+public void SetOwner( IntegralState owner )
 {
 mOwner = owner;
 }

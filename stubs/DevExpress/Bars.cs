@@ -213,12 +213,6 @@ namespace DevExpress.XtraBars
 			}
 		}
 
-		/// <summary>Raises ItemClick, as a click on one of the item's links does.</summary>
-		public void PerformClick()
-		{
-			OnItemClick();
-		}
-
 		protected virtual void OnItemClick()
 		{
 			if (m_Enabled)
@@ -382,7 +376,6 @@ namespace DevExpress.XtraBars
 		private int m_DockCol, m_DockRow;
 		private BarDockStyle m_DockStyle = BarDockStyle.Top;
 		private BarCanDockStyle m_CanDockStyle = BarCanDockStyle.All;
-		private ToolStrip m_Strip;
 
 		public string BarName { get { return m_BarName; } set { m_BarName = value; } }
 		public string Text { get { return m_Text; } set { m_Text = value; } }
@@ -393,31 +386,29 @@ namespace DevExpress.XtraBars
 		public LinksInfo LinksPersistInfo { get { return m_LinksPersistInfo; } }
 		public OptionsBar OptionsBar { get { return m_OptionsBar; } }
 
-		/// <summary>The strip built for this bar (null before the manager's EndInit).</summary>
-		public ToolStrip Strip { get { return m_Strip; } }
-
 		internal ToolStrip CreateStrip(bool mainMenu, bool statusBar)
 		{
+			ToolStrip strip;
 			if (mainMenu)
 			{
-				m_Strip = new MenuStrip();
+				strip = new MenuStrip();
 			}
 			else if (statusBar)
 			{
 				StatusStrip status = new StatusStrip();
 				status.SizingGrip = m_OptionsBar.DrawSizeGrip;
-				m_Strip = status;
+				strip = status;
 			}
 			else
 			{
-				m_Strip = new ToolStrip();
-				m_Strip.GripStyle = m_OptionsBar.DrawDragBorder ? ToolStripGripStyle.Visible : ToolStripGripStyle.Hidden;
+				strip = new ToolStrip();
+				strip.GripStyle = m_OptionsBar.DrawDragBorder ? ToolStripGripStyle.Visible : ToolStripGripStyle.Hidden;
 			}
-			m_Strip.Name = m_BarName;
-			m_Strip.Text = m_Text;
-			m_Strip.Dock = DockStyle.Top;
-			m_Strip.Items.AddRange(m_LinksPersistInfo.CreateStripItems(mainMenu));
-			return m_Strip;
+			strip.Name = m_BarName;
+			strip.Text = m_Text;
+			strip.Dock = System.Windows.Forms.DockStyle.Top;
+			strip.Items.AddRange(m_LinksPersistInfo.CreateStripItems(mainMenu));
+			return strip;
 		}
 	}
 
@@ -445,6 +436,7 @@ namespace DevExpress.XtraBars
 		internal void AddStrip(ToolStrip strip)
 		{
 			Controls.Add(strip);
+			Visible = true;
 			// the first row is added last, so that it is laid out first, at the top
 			Controls.SetChildIndex(strip, Controls.Count - 1);
 			strip.SizeChanged += delegate { FitToStrips(); };
@@ -473,10 +465,8 @@ namespace DevExpress.XtraBars
 			// the designer adds them top, bottom, left, right
 			if (item.Dock == DockStyle.None && Count <= s_Sides.Length)
 				item.Dock = s_Sides[Count - 1];
-			if (item.Dock == DockStyle.Left || item.Dock == DockStyle.Right)
-				item.Width = 0;
-			else
-				item.Height = 0;
+			// a side without bars takes no room
+			item.Visible = item.Controls.Count > 0;
 		}
 
 		internal BarDockControl For(BarDockStyle side)

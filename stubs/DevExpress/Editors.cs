@@ -370,7 +370,6 @@ namespace DevExpress.XtraEditors
 
 		public ComboBoxEdit()
 		{
-			SetStyle(ControlStyles.SupportsTransparentBackColor, true);
 			DropDownStyle = ComboBoxStyle.DropDown;
 			m_Properties = new RepositoryItemComboBox(this);
 			m_Properties.Appearance.Changed += Appearance_Changed;
@@ -390,6 +389,22 @@ namespace DevExpress.XtraEditors
 					Text = text;
 				// after the text: a text equal to an item's selects that item, which sets the edit value too
 				m_EditValue = value;
+			}
+		}
+
+		/// <summary>A see-through colour is shown as it looks over the parent: a WinForms combo box can not be see-through.</summary>
+		public override Color BackColor
+		{
+			get { return base.BackColor; }
+			set
+			{
+				if (value.A < 255 && !value.IsEmpty)
+				{
+					Color under = Parent != null ? Parent.BackColor : SystemColors.Window;
+					value = Color.FromArgb((value.R * value.A + under.R * (255 - value.A)) / 255,
+						(value.G * value.A + under.G * (255 - value.A)) / 255, (value.B * value.A + under.B * (255 - value.A)) / 255);
+				}
+				base.BackColor = value;
 			}
 		}
 

@@ -13,9 +13,10 @@ namespace ZalriLio.Util
 	{
 		public static string GetDefaultSettingsFolderPath()
 		{
+			// Two path parts rather than one holding a backslash, which Linux would take as part of a name.
 			return Path.Combine(
-				Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
-				@"ZalriLio\Exception Hunter"
+				Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ZalriLio"),
+				"Exception Hunter"
 			);
 		}
 
@@ -115,6 +116,8 @@ namespace ZalriLio.Util
 					}
 					catch(Exception)
 					{
+						// the registry can't be read: use the default rather than caching no folder
+						resolvedValue=GetDefaultSettingsFolderPath();
 					}
 
 					folderPathCache.Add(registryValueName, resolvedValue);

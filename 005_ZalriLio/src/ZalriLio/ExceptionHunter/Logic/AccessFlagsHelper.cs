@@ -85,6 +85,7 @@ namespace ZalriLio.ExceptionHunter.Logic {
 					flags |= AccessFlags.Protected;
 					break;
 				case AccessModifier.Public:
+				case AccessModifier.NestedPublic:
 				case AccessModifier.NotSpecified:
 					flags |= AccessFlags.Public;
 					break;

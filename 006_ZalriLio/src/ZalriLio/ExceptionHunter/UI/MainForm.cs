@@ -80,7 +80,7 @@ namespace ZalriLio.ExceptionHunter.UI
 			m_AnalysisStatusUpdater.AutoReset = true;
 			m_AnalysisStatusUpdater.Interval = 250;
 			m_AnalysisStatusUpdater.Elapsed += AnalysisStatusUpdater_Elapsed;
-			m_Explorer.GetMethodView().AddAnalysisOptionsChangedHandler(RefreshAnalysisOnAnalysisOptionsChanged);
+			m_Explorer.GetMethodView().AddAnalysisFinished(RefreshAnalysisOnAnalysisOptionsChanged);
 
 			//Create a new session
 			CreateNewSession(NetFrameworkVersion.UseOptions);
@@ -852,10 +852,10 @@ namespace ZalriLio.ExceptionHunter.UI
 
 		private void UpdateNavButtons()
 		{
-			m_BackButton.Enabled = m_NavigationHistory.CanGoBack();
-			m_BackMenuItem.Enabled = m_NavigationHistory.CanGoBack();
-			m_ForwardButton.Enabled = m_NavigationHistory.CanGoForward();
-			m_ForwardMenuItem.Enabled = m_NavigationHistory.CanGoForward();
+			m_BackButton.Enabled = m_NavigationHistory.CanGoBack;
+			m_BackMenuItem.Enabled = m_NavigationHistory.CanGoBack;
+			m_ForwardButton.Enabled = m_NavigationHistory.CanGoForward;
+			m_ForwardMenuItem.Enabled = m_NavigationHistory.CanGoForward;
 		}
 		
 		private void UpdateMainFormTitle(HistoryEntry entry)
@@ -966,7 +966,7 @@ namespace ZalriLio.ExceptionHunter.UI
 		private void LogView_Click(object sender, ItemClickEventArgs e)
 		{
 			AnalysisMessagesForm messagesForm = new AnalysisMessagesForm();
-			messagesForm.ConnectTo(m_Log);
+			messagesForm.SetMessages(m_Log);
 			UIManager.RestoreSizeLocation(messagesForm);
 			messagesForm.Show(this);
 		}
@@ -1352,7 +1352,7 @@ namespace ZalriLio.ExceptionHunter.UI
 			this.m_Explorer.SetSession(null);
 			this.m_Explorer.Size = new System.Drawing.Size(832, 292);
 			this.m_Explorer.TabIndex = 5;
-			this.m_Explorer.AddNavigatedHandler(new System.EventHandler<AssemblyEventArgs>(this.LocateDependentAssembliesHandler));
+			this.m_Explorer.AddAssemblySelectedHandler(new System.EventHandler<AssemblyEventArgs>(this.LocateDependentAssembliesHandler));
 			this.m_Explorer.AddNavigatedHandler(new System.EventHandler<HistoryEntry>(this.Explorer_Navigated));
 			// 
 			// m_SearchBar

@@ -5,6 +5,7 @@ namespace ZalriLio.Exceptions.Analysis
 		Unknown,
 		Information,
 		Warning,
-		Error
+		Error,
+		UnknownMethod
 	};
 }

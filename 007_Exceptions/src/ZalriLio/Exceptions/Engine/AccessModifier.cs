@@ -23,6 +23,14 @@ namespace ZalriLio.Exceptions.Engine
 		Family = NestedFamily,
 
 		NestedPublic = 7,
-		Public = 6
+		Public = 6,
+
+		// The C# names the GUI uses for the same modifiers.
+		NotSpecified = Unknown,
+		Private = NotPublic,
+		Internal = Assembly,
+		ProtectedAndInternal = FamilyANDAssembly,
+		ProtectedOrInternal = FamilyORAssembly,
+		Protected = Family
 	}
 }

@@ -1,0 +1,83 @@
+/*
+ * Methods the analysis tests analyse: a throw, a call of a thrower, catch blocks of the type, of a
+ * base type and of a subclass, a rethrow and a finally, a field read through a parameter and a cast.
+ */
+using System;
+
+namespace ZalriLio.Samples.Analysis
+{
+    public class Fault : Exception
+    {
+    }
+
+    public class MinorFault : Fault
+    {
+    }
+
+    public class Flows
+    {
+        public int Count;
+
+        public static void Throws()
+        {
+            throw new Fault();
+        }
+
+        public static void CallsThrower()
+        {
+            Throws();
+        }
+
+        public static void CatchesBaseType()
+        {
+            try
+            {
+                throw new MinorFault();
+            }
+            catch (Fault)
+            {
+            }
+        }
+
+        public static void CatchesSubclassOnly()
+        {
+            try
+            {
+                Throws();
+            }
+            catch (MinorFault)
+            {
+            }
+        }
+
+        public void RethrowsThroughFinally()
+        {
+            try
+            {
+                try
+                {
+                    Throws();
+                }
+                catch (Fault)
+                {
+                    Count++;
+                    throw;
+                }
+            }
+            finally
+            {
+                Count--;
+            }
+        }
+
+        public static int ReadsField(Flows flows)
+        {
+            return flows.Count;
+        }
+
+        public static Flows Casts(object value)
+        {
+            return (Flows)value;
+        }
+    }
+}
