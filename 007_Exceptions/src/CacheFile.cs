@@ -408,7 +408,8 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 
 		// Written beside the target and then moved into place: Mono does not refuse a reader while
 		// the file is open for writing, so a half-written index must never stand under its name.
-		string temporary = path + ".tmp";
+		// Each writer has its own temporary file: two sessions may index the same assembly at once.
+		string temporary = path + "." + Guid.NewGuid().ToString("N") + ".tmp";
 		using (CacheFile file = new CacheFile(temporary))
 		{
 			int sectionLength = file.WriteHeader(cache.Signature, cache.Version);
@@ -435,9 +436,17 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 			file.Flush();
 		}
 
-		if (File.Exists(path))
-			File.Delete(path);
-		File.Move(temporary, path);
+		try
+		{
+			if (File.Exists(path))
+				File.Delete(path);
+			File.Move(temporary, path);
+		}
+		catch (IOException)
+		{
+			// Another writer put the same index in place first.
+			File.Delete(temporary);
+		}
 	}
 
 	public void LinkMatches(uint match1, uint match2)
