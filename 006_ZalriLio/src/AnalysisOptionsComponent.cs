@@ -27,19 +27,6 @@ internal class AnalysisOptionsComponent : Component
          }
       }
 
-   public IOptionValue this[ string identifier ]
-      {
-      get
-         {
-         foreach (IOptionValue value in m_Values)
-            {
-            if (value.Identifier == identifier)
-               return value;
-            }
-         return null;
-         }
-      }
-
    public void LoadFrom( IOptions options )
       {
       foreach (OptionValue value in m_Values)

@@ -32,11 +32,6 @@ internal class GridViewPresenter<T> : Component
         get { return m_View; }
     }
 
-    public IList<T> Items
-    {
-        get { return m_Items; }
-    }
-
     public void SetItemList(ItemList view)
     {
         if (m_View != null)

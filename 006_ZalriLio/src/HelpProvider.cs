@@ -29,7 +29,7 @@ internal static class HelpProvider
 		{
 			page = s_Topics[(long)HelpContextID.Contents];
 		}
-		return Path.Combine(Path.Combine(Path.GetDirectoryName(typeof(HelpProvider).Assembly.Location), "Help"), page);
+		return Path.Combine(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Help"), page);
 	}
 
 	/// <summary>

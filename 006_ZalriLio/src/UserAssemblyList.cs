@@ -184,9 +184,13 @@ class UserAssemblyList
             {
             overwritingRegistryAccess = RegistryAccessFactory.GetLocalRegistryAccess( false );
 
+            // The old names are read before the key is opened for writing: under Mono, closing a
+            // second handle to the same key leaves the first one unusable.
+            string[] oldValueNames = overwritingRegistryAccess.GetValueNames( Registry.CurrentUser, UserAssembliesKey );
+
             key = Registry.CurrentUser.CreateSubKey( UserAssembliesKey );
 
-            foreach (string valueName in overwritingRegistryAccess.GetValueNames( Registry.CurrentUser, UserAssembliesKey ))
+            foreach (string valueName in oldValueNames)
                {
                key.DeleteValue( valueName );
                }

@@ -19,11 +19,6 @@ internal class WaitPanel : Panel
         Controls.Add(m_Message);
     }
 
-    public string GetMessage()
-    {
-        return m_Message.Text;
-    }
-
     public void SetMessage(string message)
     {
         m_Message.Text = message;

@@ -12,6 +12,18 @@ internal sealed partial class ExceptionAnalysis
   private Dictionary<IMethodReference, SequenceFlowAnalysis> m_flows;
 
   /// <summary>
+  /// Set while a signature is analysed when a callee it looked up had no results yet (and was
+  /// queued): its results are then provisional.
+  /// </summary>
+  private bool m_calleesPending;
+
+  /// <summary>
+  /// Signatures whose results changed while they were provisional: their callers are still to
+  /// be told.
+  /// </summary>
+  private Dictionary<IMethodSignature, bool> m_unpropagated;
+
+  /// <summary>
   /// The value the this pointer has when a method is analysed on its own: any object of the
   /// declaring type, never null. A static method has none.
   /// </summary>
@@ -53,9 +65,9 @@ internal sealed partial class ExceptionAnalysis
 
   /// <summary>
   /// Analyses the next queued signature and stores its results. When they differ from what was
-  /// known before, the signatures that used them are queued again. A method that cannot be
-  /// analysed gets an error message; unless the options make such errors non-fatal, the
-  /// failure ends the run. Returns whether signatures are still queued.
+  /// known before, the signatures that used them are queued again (once no callee's results are
+  /// missing). A method that cannot be analysed gets an error message; unless the options make
+  /// such errors non-fatal, the failure ends the run. Returns whether signatures are still queued.
   /// </summary>
   internal bool ProcessNextMessage()
   {
@@ -77,6 +89,7 @@ internal sealed partial class ExceptionAnalysis
     }
 
     IReturnInformation before = m_helperCache.GetReturnInformationForMethod(sig);
+    m_calleesPending = false;
     List<ExceptionValue> exceptions;
     IValueSet returnValues = null;
     IList<IValueSet> byReference = null;
@@ -141,7 +154,23 @@ internal sealed partial class ExceptionAnalysis
     m_helperCache.SetValuesReturnedByReference(sig, byReference);
     m_helperCache.SetCalledMethods(sig, called);
 
-    if (changed)
+    // Provisional results are kept (a recursive callee reads them) but not handed on: the
+    // pending callees queue this signature again once they have results, and the change is
+    // handed on then.
+    if (m_unpropagated == null)
+    {
+      m_unpropagated = new Dictionary<IMethodSignature, bool>();
+    }
+
+    bool held = m_unpropagated.Remove(sig);
+    if (m_calleesPending)
+    {
+      if (changed || held)
+      {
+        m_unpropagated[sig] = true;
+      }
+    }
+    else if (changed || held)
     {
       List<IMethodSignature> callers;
       if (m_methodsToCallers.TryGetValue(sig, out callers))

@@ -204,6 +204,7 @@ internal sealed partial class ExceptionAnalysis : ZalriLio.Exceptions.Analysis.I
     m_currentSignature = null;
     m_messages = null;
     m_flows = null;
+    m_unpropagated = null;
   }
 
   /// <summary>
@@ -439,6 +440,7 @@ internal sealed partial class ExceptionAnalysis : ZalriLio.Exceptions.Analysis.I
         {
           IValueSet retval = exceptions.ReturnValues;
           m_analysis.m_messageQueue.AddMethodToProcess(sig);
+          m_analysis.m_calleesPending = true;
         }
       }
 

@@ -19,7 +19,12 @@ internal sealed partial class ExceptionFlowState
         List<IValueSet> arguments = parameters == null ? new List<IValueSet>() : new List<IValueSet>(parameters);
 
         ICollection<IMethodReference> targets;
-        if (isVirtual && instance != null)
+        if (isVirtual && options != null && options.DoNotFollowGenericInterfaces && IsGenericInterface(method.MemberOf))
+        {
+            // Calls through generic interfaces are not followed.
+            targets = new IMethodReference[0];
+        }
+        else if (isVirtual && instance != null)
         {
             targets = provider.GetConcreteImplementationsForInvokation(method, instance, options == null ? -1 : options.MaxOverrides);
         }
@@ -57,6 +62,11 @@ internal sealed partial class ExceptionFlowState
 
                 if (thrown.Count > 0)
                 {
+                    if (UnderFilteredCatch())
+                    {
+                        AddWarning(EngineWarning.FilterAfterFunctionCall);
+                    }
+
                     ThrowExceptions(thrown, false);
                 }
             }
@@ -94,7 +104,7 @@ internal sealed partial class ExceptionFlowState
             }
         }
 
-        if (targets.Count == 0)
+        if (targets.Count == 0 && !(options != null && options.DoNotFollowGenericInterfaces && IsGenericInterface(method.MemberOf)))
         {
             WarnNoImplementation(method);
         }
@@ -144,8 +154,8 @@ internal sealed partial class ExceptionFlowState
 
     /// <summary>
     /// The this pointer the target is analysed with: the object's values that the target's type
-    /// can hold (never null once the call is made), or with CheckSpecificInstances off, any
-    /// object of that type.
+    /// can hold (never null once the call is made), or with CheckSpecificInstances off (or in
+    /// fast mode), any object of that type.
     /// </summary>
     private static IValueSet InstanceFor(IMethodReference target, IValueSet instance, IOptions options, ITypeSystem typeSystem)
     {
@@ -154,7 +164,7 @@ internal sealed partial class ExceptionFlowState
             return null;
         }
 
-        if (instance == null || (options != null && !options.CheckSpecificInstances))
+        if (instance == null || (options != null && (!options.CheckSpecificInstances || options.UseFastMode)))
         {
             return new TypeVariable(target.MemberOf).CreateValue();
         }
@@ -172,7 +182,7 @@ internal sealed partial class ExceptionFlowState
 
     /// <summary>
     /// The argument values the target is analysed with: those passed, or with
-    /// CheckSpecificParameters off, any value of each parameter's type.
+    /// CheckSpecificParameters off (or in fast mode), any value of each parameter's type.
     /// </summary>
     private static IList<IValueSet> ArgumentsFor(IMethodReference target, List<IValueSet> arguments, IOptions options, ITypeSystem typeSystem)
     {
@@ -186,7 +196,7 @@ internal sealed partial class ExceptionFlowState
         foreach (IVariable parameter in target.Parameters)
         {
             IValueSet value = null;
-            if ((options == null || options.CheckSpecificParameters) && index < arguments.Count)
+            if ((options == null || (options.CheckSpecificParameters && !options.UseFastMode)) && index < arguments.Count)
             {
                 value = arguments[index];
             }
@@ -201,6 +211,50 @@ internal sealed partial class ExceptionFlowState
         }
 
         return values;
+    }
+
+    /// <summary>
+    /// Analyses again the points where the block has been left, so that what is to happen after
+    /// it (recorded since) happens.
+    /// </summary>
+    internal void RecheckLeavingPoints(ICodeBlock block)
+    {
+        foreach (int leavingPoint in block.LeavingSequencePoints)
+        {
+            stateDelegate.RecheckSequenceNumber(leavingPoint);
+        }
+    }
+
+    /// <summary>
+    /// Whether an exception from the current point can reach a catch block with a filter, which
+    /// the analysis cannot evaluate.
+    /// </summary>
+    private bool UnderFilteredCatch()
+    {
+        int sequenceNumber = stateDelegate.CurrentSequenceNumber;
+        foreach (ICodeBlock block in activeCodeBlocks)
+        {
+            if (block.EntrySequenceNumber > sequenceNumber || block.FinalSequenceNumber <= sequenceNumber || block.CatchBlocks == null)
+            {
+                continue;
+            }
+
+            foreach (IExceptionBlock catchBlock in block.CatchBlocks)
+            {
+                if (catchBlock.FilterBlock != null)
+                {
+                    return true;
+                }
+            }
+        }
+
+        return false;
+    }
+
+    private static bool IsGenericInterface(IType type)
+    {
+        IClass declaringClass = type as IClass;
+        return declaringClass != null && declaringClass.IsInterface && (declaringClass.IsGeneric || type is IGenericInstance2<IType>);
     }
 
     private void WarnNoImplementation(IMethodReference method)

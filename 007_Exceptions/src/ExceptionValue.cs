@@ -28,7 +28,7 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
             valueSet.Interfaces = null;
         }
 
-        this.thrownValues = valueSet;
+        this.thrownValues = AsThrown( valueSet );
         this.thrownBy = thrownBy;
         this.method = null;
         this.sources = null;
@@ -42,7 +42,7 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
         )
     {
         method.aiz();
-        this.thrownValues = valueSet.Clone();
+        this.thrownValues = AsThrown( valueSet.Clone() );
         this.thrownBy = thrownBy;
         this.method = method;
         this.sources = null;
@@ -84,7 +84,7 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
             thrownValues.Interfaces = null;
         }
 
-        this.thrownValues = thrownValues.Clone();
+        this.thrownValues = AsThrown( thrownValues.Clone() );
         this.thrownBy = exception.thrownBy;
         this.method = exception.method;
         this.sources = exception.sources;
@@ -128,7 +128,7 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
         method.aiz();
 
         this.method = method;
-        this.thrownValues = valueSet;
+        this.thrownValues = AsThrown( valueSet );
 
         if ( exceptions != null )
         {
@@ -146,6 +146,15 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
         this.thrownBy = exception.thrownBy;
         this.method = exception.method;
         this.sources = newSourceList;
+    }
+
+    /// <summary>
+    /// A thrown value is an object whatever the variable it came from knew about it.
+    /// </summary>
+    private static IValueSet AsThrown( IValueSet valueSet )
+    {
+        ObjectValueSet value = ObjectValueSet.TopOf( valueSet );
+        return value == null ? valueSet : value.AsThrown();
     }
 
     public IValueSet ThrownValues

@@ -71,8 +71,9 @@ internal sealed class ExitRouter
 	}
 
 	/// <summary>
-	/// Leaves the innermost block; with runFinally, through its finally block, whose end then
-	/// continues with the steps that follow (recorded under the key).
+	/// Leaves the innermost block; with runFinally, through its finally block (or, for an
+	/// exception thrown on, its fault block), whose end then continues with the steps that follow
+	/// (recorded under the key).
 	/// </summary>
 	public void TryBlockCatchPassStep(object key, bool runFinally)
 	{
@@ -90,12 +91,26 @@ internal sealed class ExitRouter
 			block.ModelDataFlowOnExit(m_dataState);
 		}
 
-		if (runFinally && block.FinallyBlock != null)
+		// A fault block runs like a finally block, but only for an exception on its way out.
+		ICodeBlock finallyBlock = runFinally ? block.FinallyBlock : null;
+		if (block.FinallyBlock == null && block.FaultBlock != null && key is string && ((string)key).StartsWith("unhandled", System.StringComparison.Ordinal))
 		{
-			ICodeBlock finallyBlock = block.FinallyBlock;
+			finallyBlock = block.FaultBlock;
+		}
+
+		if (finallyBlock != null)
+		{
 			m_edge.EnterCodeBlock(finallyBlock);
 			m_edge.AddFollowingSequenceNumbers(new int[] { finallyBlock.EntrySequenceNumber });
 			m_edge = finallyBlock.GetControlStateAfterExit(key);
+
+			// Where the finally block has been seen to end already, it must end again to play
+			// the new recording back.
+			ExceptionFlowState analysed = m_controlState as ExceptionFlowState;
+			if (analysed != null)
+			{
+				analysed.RecheckLeavingPoints(finallyBlock);
+			}
 		}
 	}
 

@@ -15,7 +15,7 @@ using ZalriLio.Exceptions;
 using ZalriLio.Exceptions.Engine;
 using ZalriLio.Exceptions.Strings;
 
-internal sealed class IAssemblyContext : ITypeResolver, IDisposable
+internal sealed class IAssemblyContext : ITypeResolver, IAssemblyNameMapper, IDisposable
 {
 	/// <summary>
 	/// The search paths; every change is handed on to the loaders that search paths.

@@ -146,9 +146,9 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
                 return overrides.Count != 0 ? overrides : null;
 
             IDictionary<MethodSignature, IMethodReference> myOverrides = null;
-            // A newslot method starts a fresh virtual slot, so the declaring type's table is
-            // consulted only for methods that may reuse an inherited slot.
-            if (!cecilMethod.IsNewSlot)
+            // A newslot method starts a fresh virtual slot (and a non-virtual one has none), so the
+            // declaring type's table is consulted only for methods that may reuse an inherited slot.
+            if (cecilMethod.IsVirtual && !cecilMethod.IsNewSlot)
                 myOverrides = declaringType.Overrides();
 
             if ((cecilMethod.Overrides != null && cecilMethod.Overrides.Count > 0) || myOverrides != null) {

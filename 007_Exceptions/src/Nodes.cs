@@ -1023,7 +1023,6 @@ internal static class CallHelper
 	{
 		ObjectValueSet address = ObjectValueSet.UnknownValue(variable.BaseType);
 		address.Nullability = NullabilityState.NotNull;
-		address.Source = variable;
 		address.References = new IVariable[] { variable };
 		return address;
 	}

@@ -71,6 +71,24 @@ internal sealed class ObjectValueSet : IValueSet, ICopyable<IValueSet>
 		return value as ObjectValueSet;
 	}
 
+	/// <summary>
+	/// The value as an exception thrown: an object (never null) of the same types, without the
+	/// facts that only matter for a variable. Subtypes excluded by catch blocks stay possible,
+	/// which keeps the values of one exception equal however they were caught on the way.
+	/// </summary>
+	internal ObjectValueSet AsThrown()
+	{
+		ObjectValueSet thrown = Clone();
+		thrown.m_nullability = NullabilityState.NotNull;
+		thrown.m_keys = null;
+		thrown.m_excludedTypes = null;
+		thrown.m_interfaces = null;
+		thrown.m_source = null;
+		thrown.m_sourceValueSet = null;
+		thrown.m_references = null;
+		return thrown;
+	}
+
 	#region Types
 
 	public IType BaseType

@@ -31,6 +31,17 @@ internal sealed class ReferenceTypeModel : IBindableType, IType, IClass, IDescri
 		this._typeIdentifier = TypeIdRegistry.GetOrAssignId(this);
 	}
 
+	/// <summary>
+	/// The type the reference points to.
+	/// </summary>
+	internal IType ReferenceTo
+	{
+		get
+		{
+			return this._referenceTo;
+		}
+	}
+
 	public object Owner
 	{
 		get

@@ -21,6 +21,11 @@ internal sealed partial class ReturnStep : ICodePoint
 
 	public void ModelControlFlow(IControlState controlState, IDataFlowState stateAfterDataFlow)
 	{
+		if (stateAfterDataFlow == null)
+		{
+			return;
+		}
+
 		object returnValue;
 		if (stateAfterDataFlow.IntermediateState.TryGetValue("returnValue", out returnValue))
 		{
@@ -29,6 +34,11 @@ internal sealed partial class ReturnStep : ICodePoint
 			{
 				controlState.ReturnValue(values, stateAfterDataFlow);
 			}
+		}
+		else
+		{
+			// A void method returns too, with what its by-reference parameters hold.
+			controlState.ReturnValue(null, stateAfterDataFlow);
 		}
 	}
 }

@@ -65,22 +65,30 @@ internal sealed partial class SequenceFlowAnalysis
             value = m_methodParameters[index];
           }
 
+          ReferenceTypeModel byReference = parameter.BaseType as ReferenceTypeModel;
+          if (byReference != null)
+          {
+            // A by-reference parameter points to a variable of the caller's, here one that holds
+            // any value of its type; what it holds at a return goes back to the caller.
+            IVariable target = new LocalVariable(byReference.ReferenceTo);
+            entry.Store(target, target.LoadDefaultValue(m_typeInformation));
+            ObjectValueSet address = CallHelper.AddressOf(target);
+            address.BaseType = byReference;
+            value = address;
+            if (m_inputParameters == null)
+            {
+              m_inputParameters = new List<IVariable>();
+            }
+
+            m_inputParameters.Add(target);
+          }
+
           if (value != null)
           {
             entry.Store(parameter, value);
           }
 
           m_inputParameterValues.Add(value);
-          if (parameter.BaseType is ReferenceTypeModel)
-          {
-            // Values stored through a by-reference parameter go back to the caller.
-            if (m_inputParameters == null)
-            {
-              m_inputParameters = new List<IVariable>();
-            }
-
-            m_inputParameters.Add(parameter);
-          }
 
           index++;
         }

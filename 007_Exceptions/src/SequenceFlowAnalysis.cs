@@ -486,7 +486,16 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
     m_allThrownWarnings = null;
     m_allThrownErrors = null;
     m_methodsToAnalyze = new Queue<PendingSequence>();
-    m_controlFlow.Sequence.ResetCodeBlocks();
+
+    // The code blocks of the points analysed here (a new Sequence would have blocks of its own).
+    foreach (ICodePoint point in m_sequenceElements)
+    {
+      ICodeBlock block = point as ICodeBlock;
+      if (block != null)
+      {
+        block.ResetControlStates();
+      }
+    }
   }
 
   /// <summary>

@@ -445,6 +445,7 @@ else
 {
 IDataFlowState state = stateAfterDataFlow.CreateFollowingState( );
 ICodeBlock block = controlState.LeaveCodeBlock( state );
+block.AddLeavingSequencePoint( SequenceNumber );
 block.ModelDataFlowOnExit( state );
 block.ModelControlFlowOnExit( controlState, state );
 }

@@ -83,6 +83,14 @@ namespace ZalriLio.Exceptions.Engine.Tests
         {
             Assert.NotNull(PathOf(Analyse("ReadsField", true, true), typeof(NullReferenceException)));
             Assert.Null(PathOf(Analyse("ReadsField", false, true), typeof(NullReferenceException)));
+            Assert.Null(PathOf(Analyse("ReadsFieldAfterCheck", true, true), typeof(NullReferenceException)));
+        }
+
+        [Fact]
+        public void AVirtualCallReachesTheImplementationsTheObjectCanHave()
+        {
+            Assert.Null(PathOf(Analyse("TurnsACoinTurnstile", true, true), typeof(InvalidOperationException)));
+            Assert.NotNull(PathOf(Analyse("TurnsAnyTurnstile", true, true), typeof(InvalidOperationException)));
         }
 
         [Fact]

@@ -197,6 +197,8 @@ namespace ZalriLio.Exceptions.Engine.Tests
                 IAsyncTask<IAssembly> running = session.LoadAssemblyFromFileTask(SamplesPath);
                 running.TaskStarted += delegate { started.Set(); };
                 IAsyncTask<IAssembly> waiting = session.LoadAssemblyTask(typeof(Uri).Assembly.FullName);
+                bool waitingStarted = false;
+                waiting.TaskStarted += delegate { waitingStarted = true; };
 
                 session.LockSession();
                 try
@@ -215,7 +217,7 @@ namespace ZalriLio.Exceptions.Engine.Tests
                 Assert.Equal(typeof(Turnstile).Assembly.FullName, running.Result.FullName);
                 Assert.True(waiting.TaskComplete);
                 Assert.Null(waiting.Result);
-                Assert.False(session.IsAssemblyLoaded(typeof(Uri).Assembly.FullName));
+                Assert.False(waitingStarted);
             }
         }
     }

@@ -1,11 +1,31 @@
+using System;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 using ZalriLio.ExceptionHunter.UI;
+using ZalriLio.Licensing.Client;
 
 namespace ZalriLio.Gui.Tests
 {
     public class ExplorerTests
     {
+        [Fact]
+        public void TheTrialDialogClosesTheProgram()
+        {
+            bool closed = false;
+            Thread thread = new Thread(delegate()
+            {
+                MainForm form = new MainForm();
+                form.FormClosed += delegate { closed = true; };
+                Gui.WhenShown(delegate(TrialDialog trial) { trial.Close(); });
+                Application.Run(form);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            Assert.True(thread.Join(TimeSpan.FromMinutes(2)));
+            Assert.True(closed);
+        }
+
         [Fact]
         public void AddingAnAssemblyListsItInTheExplorer()
         {

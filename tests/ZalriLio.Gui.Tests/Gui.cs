@@ -12,6 +12,9 @@ using Microsoft.Win32;
 using ZalriLio.ExceptionHunter.Logic;
 using ZalriLio.ExceptionHunter.UI;
 
+// Each test has a UI thread of its own; one at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace ZalriLio.Gui.Tests
 {
     internal sealed class Gui : IDisposable
@@ -22,7 +25,13 @@ namespace ZalriLio.Gui.Tests
         {
             if (!keepRecent)
             {
-                Registry.CurrentUser.DeleteSubKeyTree("Software\\ZalriLio\\Exception Hunter\\User Assemblies", false);
+                using (RegistryKey recent = Registry.CurrentUser.CreateSubKey("Software\\ZalriLio\\Exception Hunter\\User Assemblies"))
+                {
+                    foreach (string name in recent.GetValueNames())
+                    {
+                        recent.DeleteValue(name);
+                    }
+                }
             }
             Form = new MainForm();
             Form.CheckedLicence = true;
@@ -194,11 +203,11 @@ namespace ZalriLio.Gui.Tests
         }
 
         /// <summary>Goes to a method of the samples as the user does, and waits for its exceptions.</summary>
-        public void ShowMethod(string type, string method, string exception)
+        public void ShowMethod(string ns, string type, string method, string exception)
         {
             AddSamples();
             Pick("m_AssembliesList", "ZalriLio.Samples");
-            Pick("m_NamespacesList", "ZalriLio.Samples.CommandLine");
+            Pick("m_NamespacesList", ns);
             Pick("m_TypesList", type);
             Pick("m_MethodsList", method);
             WaitUntil(delegate { return Shown is ExceptionInfoView && (exception == null || HierarchyNames().Contains(exception)); }, "the hierarchy shows " + exception);

@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
+using DevExpress.XtraGrid.Views.Grid;
 using Microsoft.Win32;
+using Mono.Cecil;
+using ZalriLio.Exceptions.Analysis;
 using Xunit;
 using ZalriLio.ExceptionHunter.Logic;
 using ZalriLio.ExceptionHunter.UI;
@@ -14,7 +17,7 @@ namespace ZalriLio.Gui.Tests
     {
         private static string TestFolder
         {
-            get { return Path.GetDirectoryName(typeof(ToolsTests).Assembly.Location); }
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
         }
 
         /// <summary>The command lines of the running devenv.exe stand-ins.</summary>
@@ -63,7 +66,7 @@ namespace ZalriLio.Gui.Tests
             DevenvCommandLines();
             Gui.Run(delegate(Gui gui)
             {
-                gui.ShowMethod("Orders", "Check", "System.ArgumentNullException");
+                gui.ShowMethod("ZalriLio.Samples.CommandLine", "Orders", "Check", "System.ArgumentNullException");
                 ExceptionInfoView view = gui.Explorer.GetMethodView();
                 List<IUnhandledExceptionInfo> all = FindThrown(((IUnhandledExceptionInfoCollection)Gui.Field(view, "m_UnhandledExceptions")).Roots);
                 Assert.NotEmpty(all);
@@ -122,25 +125,125 @@ namespace ZalriLio.Gui.Tests
             }
         }
 
+        /// <summary>Writes an assembly that derives a type from one in a missing assembly, and the missing one elsewhere.</summary>
+        private static string WriteAssemblyWithMissingReference(out string missingPath)
+        {
+            string root = Path.Combine(Path.GetTempPath(), "gui-tests-locator");
+            Directory.CreateDirectory(Path.Combine(root, "missing"));
+            Directory.CreateDirectory(Path.Combine(root, "user"));
+            AssemblyNameDefinition missingName = new AssemblyNameDefinition("ZalriLio.Missing", new Version(1, 0, 0, 0));
+            using (AssemblyDefinition missing = AssemblyDefinition.CreateAssembly(missingName, "ZalriLio.Missing", ModuleKind.Dll))
+            {
+                TypeDefinition baseType = new TypeDefinition("ZalriLio.Missing", "Base", TypeAttributes.Public | TypeAttributes.Class, missing.MainModule.TypeSystem.Object);
+                missing.MainModule.Types.Add(baseType);
+                missingPath = Path.Combine(Path.Combine(root, "missing"), "ZalriLio.Missing.dll");
+                missing.Write(missingPath);
+            }
+            string userPath = Path.Combine(Path.Combine(root, "user"), "ZalriLio.User.dll");
+            using (AssemblyDefinition user = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition("ZalriLio.User", new Version(1, 0, 0, 0)), "ZalriLio.User", ModuleKind.Dll))
+            {
+                AssemblyNameReference reference = new AssemblyNameReference("ZalriLio.Missing", new Version(1, 0, 0, 0));
+                user.MainModule.AssemblyReferences.Add(reference);
+                TypeReference baseType = new TypeReference("ZalriLio.Missing", "Base", user.MainModule, reference);
+                user.MainModule.Types.Add(new TypeDefinition("ZalriLio.User", "Derived", TypeAttributes.Public | TypeAttributes.Class, baseType));
+                user.Write(userPath);
+            }
+            return userPath;
+        }
+
+        [Fact]
+        public void LocatingAMissingReferenceLoadsIt()
+        {
+            string missingPath;
+            string userPath = WriteAssemblyWithMissingReference(out missingPath);
+            Gui.Run(delegate(Gui gui)
+            {
+                Gui.Call(gui.Form, "AddSessionAssembliesAndReferences", new string[] { userPath }, false);
+                DevExpress.XtraBars.BarButtonItem locate = (DevExpress.XtraBars.BarButtonItem)Gui.Field(gui.Form, "m_LocateAssembliesMenuItem");
+                gui.WaitUntil(delegate { return locate.Enabled; }, "the locator finds the missing reference");
+
+                // The Locate dialog: locate the file (in the file dialog), then OK.
+                Gui.WhenShown(delegate(LocatorForm form)
+                {
+                    System.Windows.Forms.Timer files = new System.Windows.Forms.Timer();
+                    files.Interval = 200;
+                    files.Tick += delegate
+                    {
+                        foreach (Form open in Application.OpenForms)
+                        {
+                            if (open.Text != "Locate ZalriLio.Missing")
+                                continue;
+                            files.Stop();
+                            foreach (Control control in open.Controls)
+                            {
+                                if (control is ComboBox && control.Text.Length == 0)
+                                {
+                                    control.Text = missingPath;
+                                    break;
+                                }
+                            }
+                            foreach (Control control in open.Controls)
+                            {
+                                if (control is Button && control.Text == "Open")
+                                    ((Button)control).PerformClick();
+                            }
+                            return;
+                        }
+                    };
+                    files.Start();
+                    form.LocateAssembly("ZalriLio.Missing, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null");
+                    Gui.Call(form, "m_OkButton_Click", null, EventArgs.Empty);
+                });
+                Gui.Call(gui.Form, "m_LocateAssembliesMenuItem_Click", null, null);
+
+                IExceptionHunterSession session = (IExceptionHunterSession)Gui.Field(gui.Form, "m_Session");
+                gui.WaitUntil(delegate { return session.EngineSession.IsAssemblyLoaded("ZalriLio.Missing, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"); }, "the located assembly is loaded");
+            });
+        }
+
+        [Fact]
+        public void TheMessagesWindowShowsAnEngineWarningAndClears()
+        {
+            Gui.Run(delegate(Gui gui)
+            {
+                gui.ShowMethod("ZalriLio.Samples.Gui", "Meters", "ReadAll", null);
+                Gui.Call(gui.Form, "LogView_Click", null, null);
+                AnalysisMessagesForm messages = null;
+                foreach (Form open in Application.OpenForms)
+                    messages = open as AnalysisMessagesForm ?? messages;
+                GridView grid = (GridView)Gui.Field(Gui.Field(messages, "m_MessageView"), "m_MessagesGridView");
+                gui.WaitUntil(delegate
+                {
+                    for (int i = 0; i < grid.RowCount; i++)
+                        if (((IMessage)grid.GetRow(i)).Severity == Severity.Warning)
+                            return true;
+                    return false;
+                }, "the window lists a warning");
+
+                Gui.Call(messages, "OnClearClick", null, EventArgs.Empty);
+                gui.WaitUntil(delegate { return grid.RowCount == 0; }, "the window is empty");
+                messages.Close();
+            });
+        }
+
         [Fact]
         public void AnOptionChangedInTheDialogChangesTheNextAnalysis()
         {
             Gui.Run(delegate(Gui gui)
             {
-                gui.ShowMethod("Orders", "Length", null);
-                Assert.DoesNotContain("System.NullReferenceException", gui.HierarchyNames());
+                gui.ShowMethod("ZalriLio.Samples.CommandLine", "Orders", "Length", "System.NullReferenceException");
 
                 Gui.WhenShown(delegate(OptionsDialog dialog)
                 {
                     Control[] box = dialog.Controls.Find("m_DetectNullReferenceExceptions", true);
-                    ((CheckBox)box[0]).Checked = true;
+                    ((CheckBox)box[0]).Checked = false;
                     Gui.Call(dialog, "OnOkButtonClick", null, EventArgs.Empty);
                 });
                 Gui.Call(gui.Form, "OptionsMenuItem_ItemClick", null, null);
 
                 Gui.Call(gui.Form, "PreviousAssembly_Click");
                 gui.Pick("m_MethodsList", "Length");
-                gui.WaitUntil(delegate { return gui.HierarchyNames().Contains("System.NullReferenceException"); }, "the analysis reports NullReferenceException");
+                gui.WaitUntil(delegate { return gui.Shown is ExceptionInfoView && !gui.HierarchyNames().Contains("System.NullReferenceException"); }, "the analysis leaves NullReferenceException out");
             });
         }
     }

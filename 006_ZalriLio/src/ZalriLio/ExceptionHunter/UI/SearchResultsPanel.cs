@@ -89,11 +89,6 @@ namespace ZalriLio.ExceptionHunter.UI
 			Height = 22;
 		}
 
-		public string GetCaption()
-		{
-			return m_Caption.Text;
-		}
-
 		public void SetCaption(string caption)
 		{
 			m_Caption.Text = caption;
