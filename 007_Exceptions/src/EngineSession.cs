@@ -861,6 +861,9 @@ internal sealed class EngineSession : IEngineSession, IDisposable
 				{
 				}
 			}
+			catch (ThreadAbortException)
+			{
+			}
 			catch (Exception exception)
 			{
 				Console.Out.WriteLine("Indexing failed: {0}", exception);
