@@ -270,7 +270,7 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
         {
             // If we still haven't found it, our last hope is the base classes
             var baseClass = objectType;
-            baseClass = baseClass.BaseType;
+            baseClass = baseClass == null ? null : baseClass.BaseType;
             for (; baseClass != null && method == null; baseClass = baseClass.BaseType)
             {
                 method = typeResolver.MethodWithSignatureInType(baseClass, signature);

@@ -94,6 +94,49 @@ namespace ZalriLio.Exceptions.Engine.Tests
         }
 
         [Fact]
+        public void AMethodCallingIntoAMissingAssemblyStillReportsItsOwnThrow()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "enga-missing-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            string path = Path.Combine(directory, "Caller.dll");
+            using (AssemblyDefinition caller = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition("Caller", new Version(1, 0)), "Caller", ModuleKind.Dll))
+            {
+                // static void Run(string s) { if (s == null) throw new ArgumentNullException("s"); Absent.Helper.Work(); }
+                ModuleDefinition module = caller.MainModule;
+                AssemblyNameReference absent = new AssemblyNameReference("Absent.Library", new Version(1, 0, 0, 0));
+                module.AssemblyReferences.Add(absent);
+                TypeDefinition runner = new TypeDefinition("Caller", "Runner", TypeAttributes.Public | TypeAttributes.Class, module.TypeSystem.Object);
+                MethodDefinition run = new MethodDefinition("Run", MethodAttributes.Public | MethodAttributes.Static, module.TypeSystem.Void);
+                run.Parameters.Add(new ParameterDefinition("s", ParameterAttributes.None, module.TypeSystem.String));
+                ILProcessor il = run.Body.GetILProcessor();
+                Instruction call = il.Create(OpCodes.Call, new MethodReference("Work", module.TypeSystem.Void, new TypeReference("Absent", "Helper", module, absent)));
+                il.Emit(OpCodes.Ldarg_0);
+                il.Emit(OpCodes.Brtrue, call);
+                il.Emit(OpCodes.Ldstr, "s");
+                il.Emit(OpCodes.Newobj, module.ImportReference(typeof(ArgumentNullException).GetConstructor(new Type[] { typeof(string) })));
+                il.Emit(OpCodes.Throw);
+                il.Append(call);
+                il.Emit(OpCodes.Ret);
+                runner.Methods.Add(run);
+                module.Types.Add(runner);
+                caller.Write(path);
+            }
+            try
+            {
+                using (IEngineSession session = EngineFactory.CreateSession())
+                {
+                    session.AnalysisOptions.AllowMissingDependencies = true;
+                    session.LoadAssemblyFromFile(path);
+                    Assert.Equal(new string[] { "System.ArgumentNullException" }, ThrownBy(session, "Caller.Runner", "Run").ToArray());
+                }
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
+        [Fact]
         public void LoadsTheFrameworkOfThisMachine()
         {
             using (IEngineSession session = EngineFactory.CreateSession())
