@@ -536,8 +536,8 @@ internal sealed class IAssemblyContext : ITypeResolver, IAssemblyNameMapper, IDi
 	}
 
 	/// <summary>
-	/// The file of a loaded assembly whose symbols can be read (the debug information opens the
-	/// assembly and finds its symbols beside it), or null.
+	/// The file of a loaded assembly, or null; the debug information opens it and its symbol reader
+	/// decides whether it has symbols (embedded, or a .pdb or .dll.mdb beside it).
 	/// </summary>
 	public string FindSymbolFile(string assemblyName)
 	{
@@ -546,7 +546,7 @@ internal sealed class IAssemblyContext : ITypeResolver, IAssemblyNameMapper, IDi
 		{
 			return null;
 		}
-		return assembly.Loader.PdbFileForAssemblyWithFullName(assembly.FullName) != null ? assembly.FileName : null;
+		return assembly.FileName;
 	}
 
 	#endregion

@@ -179,6 +179,39 @@ namespace ZalriLio.Exceptions.Engine.Tests
             }
         }
 
+        [Fact]
+        public void LocatesAMethodThroughAnEmbeddedPdb()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "enga-embedded-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            string path = Path.Combine(directory, "ZalriLio.Samples.dll");
+            ReaderParameters reading = new ReaderParameters();
+            reading.ReadSymbols = true;
+            using (ModuleDefinition module = ModuleDefinition.ReadModule(SamplesPath, reading))
+            {
+                WriterParameters writing = new WriterParameters();
+                writing.WriteSymbols = true;
+                writing.SymbolWriterProvider = new EmbeddedPortablePdbWriterProvider();
+                module.Write(path, writing);
+            }
+            try
+            {
+                using (IEngineSession session = EngineFactory.CreateSession())
+                {
+                    session.LoadAssemblyFromFile(path);
+                    IClass turnstile = session.GetClassWithFullName(typeof(Turnstile).FullName);
+                    IDebugInformation debugInformation = session.GetDebugInformationForClass(turnstile);
+
+                    Assert.NotNull(debugInformation);
+                    Assert.Equal("Loading.cs", Path.GetFileName(debugInformation.LocationForMethod(turnstile["Turn"]).Filename));
+                }
+            }
+            finally
+            {
+                Directory.Delete(directory, true);
+            }
+        }
+
         // Where CacheLocator keeps the cache: $RGCACHE, else $RGTEMP/Caches, else the local application data.
         private static string CacheRoot()
         {
