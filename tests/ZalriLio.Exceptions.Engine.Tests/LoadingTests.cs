@@ -137,6 +137,25 @@ namespace ZalriLio.Exceptions.Engine.Tests
         }
 
         [Fact]
+        public void AFileThatIsNoAssemblyIsReportedAsNotLoaded()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllText(path, "not an assembly");
+            try
+            {
+                using (IAsyncEngineSession session = EngineFactory.CreateAsyncSession())
+                {
+                    AssemblyNotLoadedException failure = Assert.Throws<AssemblyNotLoadedException>(delegate { session.LoadAssemblyFromFile(path); });
+                    Assert.Contains(path, failure.Message);
+                }
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public void LoadsTheFrameworkOfThisMachine()
         {
             using (IEngineSession session = EngineFactory.CreateSession())

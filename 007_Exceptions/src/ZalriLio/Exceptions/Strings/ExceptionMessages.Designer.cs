@@ -211,10 +211,10 @@ namespace ZalriLio.Exceptions.Strings {
         }
         
         /// <summary>
-        ///   Looks up the localized ac string.
+        ///   Looks up the localized DuplicateSequenceNumber string.
         /// </summary>
         internal static string ac() {
-            return ResourceManager.GetString("ac", resourceCulture);
+            return ResourceManager.GetString("DuplicateSequenceNumber", resourceCulture);
         }
         
         /// <summary>
@@ -732,10 +732,10 @@ namespace ZalriLio.Exceptions.Strings {
         }
         
         /// <summary>
-        ///   Looks up the localized be string.
+        ///   Looks up the localized DebugAssemblyNull string.
         /// </summary>
         internal static string be() {
-            return ResourceManager.GetString("be", resourceCulture);
+            return ResourceManager.GetString("DebugAssemblyNull", resourceCulture);
         }
         
         /// <summary>
@@ -829,10 +829,10 @@ namespace ZalriLio.Exceptions.Strings {
         }
         
         /// <summary>
-        ///   Looks up the localized bo string.
+        ///   Looks up the localized TaskNotInSession string.
         /// </summary>
         internal static string bo() {
-            return ResourceManager.GetString("bo", resourceCulture);
+            return ResourceManager.GetString("TaskNotInSession", resourceCulture);
         }
         
         /// <summary>
@@ -850,10 +850,10 @@ namespace ZalriLio.Exceptions.Strings {
         }
         
         /// <summary>
-        ///   Looks up the localized ae string.
+        ///   Looks up the localized AssemblyCouldNotBeLoaded string.
         /// </summary>
         internal static string ae() {
-            return ResourceManager.GetString("ae", resourceCulture);
+            return ResourceManager.GetString("AssemblyCouldNotBeLoaded", resourceCulture);
         }
         
         /// <summary>
@@ -864,10 +864,10 @@ namespace ZalriLio.Exceptions.Strings {
         }
         
         /// <summary>
-        ///   Looks up the localized ad string.
+        ///   Looks up the localized MethodCouldNotBeAnalysed string.
         /// </summary>
         internal static string ad() {
-            return ResourceManager.GetString("ad", resourceCulture);
+            return ResourceManager.GetString("MethodCouldNotBeAnalysed", resourceCulture);
         }
         
         /// <summary>
