@@ -52,7 +52,8 @@ Options are written /name:value, -name:value or --name=value. An argument that n
   /xsltOutput:<file>             or to this file
   /logFile:<file>                write a log
   /verbose                       log more
-  /force                         go on past a method name that does not resolve
+  /force                         warn of and skip a malformed, unqualified or ambiguous method
+                                 name (a name that finds no method still ends the run: 61)
   /help, /?                      show this text
 Exit codes: 0 done, 1 analysis failed, 2 usage error, 63 assembly not found,
 61 method not found, 59 interface, generic or abstract method.";
