@@ -645,7 +645,6 @@ internal sealed class MethodBodyReader : ICodeSequence, IEnumerable<ICodePoint>,
         case Code.Stfld:
             block = new FieldStoreStep(instruction.Offset, instruction.Next.Offset,
                 (IAddressable)FixVariableUsingBindings((IVariable)FieldHelper.VariableForReference((FieldReference)instruction.Operand, typeResolver)));
-            ((FieldStoreStep)block).SetNullReferenceType(nullReferenceExceptionType);
             break;
 
         case Code.Stsfld:
