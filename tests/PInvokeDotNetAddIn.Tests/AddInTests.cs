@@ -173,13 +173,17 @@ namespace PInvokeDotNetAddIn.Tests
 		}
 
 		[Fact]
-		public void SearchWithoutMatchesSaysSo()
+		public void SearchWithoutMatchesSaysSoUntilASearchFindsSome()
 		{
 			InsertForm form = OpenForm();
 			TreeView tree = Search(form, "NoSuchFunction");
 
 			Assert.Empty(tree.Nodes);
 			Assert.StartsWith("No matches", Find<RichTextBox>(form, "m_StatusText").Text);
+
+			Search(form, "beep");
+			Pump(delegate { return tree.Nodes.Count > 0; });
+			Assert.False(Find<RichTextBox>(form, "m_StatusText").Visible);
 		}
 
 		[Fact]

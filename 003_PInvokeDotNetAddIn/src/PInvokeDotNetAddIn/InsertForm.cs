@@ -599,10 +599,11 @@ namespace PInvokeDotNetAddIn {
                     break;
                 default:
                     //
-                    // Signatures that have arrived are shown; a finished search or an error only stops the animations
+                    // Work done shows its outcome: the signatures that have arrived, or a finished search's results
+                    // in place of an earlier message; an error only stops the animations
                     //
-                    if (status == PInvoke.WorkerStatus.NoWorkToDo && m_Status == PInvoke.WorkerStatus.LookingUpSignatures) {
-                        SetViewState(3);
+                    if (status == PInvoke.WorkerStatus.NoWorkToDo) {
+                        SetViewState(m_Status == PInvoke.WorkerStatus.LookingUpSignatures ? 3 : 0);
                     } else {
                         m_SearchingAnimation.Visible = false;
                         m_GettingSignatureAnimation.Visible = false;
