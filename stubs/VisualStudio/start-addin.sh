@@ -6,7 +6,7 @@
 # on the current display. Usage: start-addin.sh [port]   (OUT=dir chooses the build folder)
 set -e
 root=$(cd "$(dirname "$0")/../.." && pwd)
-out=${OUT:-/tmp/addin-run}
+out=${OUT:-$(mktemp -d)}
 port=${1:-8731}
 dotnet build "$root/stubs/VisualStudio/VisualStudioHost.csproj" -p:ObjRoot=$out -v:q -nologo
 dotnet build "$root/stubs/PInvokeService/PInvokeService.csproj" -p:ObjRoot=$out -v:q -nologo
