@@ -131,7 +131,6 @@ namespace ZalriLio.CommandLine.Tests
         }
 
         [Theory]
-        [InlineData(Orders + ".Cancel", "is ambiguous")]
         [InlineData("Check", "names no class")]
         [InlineData("ZalriLio..Orders.Check", "is malformed")]
         [InlineData(Orders + ".Cancel(int", "no closing parenthesis")]
@@ -146,6 +145,7 @@ namespace ZalriLio.CommandLine.Tests
         public void AmbiguousNameListsTheCandidates()
         {
             Assert.Equal(1, Run("/assembly:" + samples, "/method:" + Orders + ".Cancel"));
+            Assert.Contains("is ambiguous", log);
             Assert.Contains("Int32", log);
             Assert.Contains("String", log);
         }
