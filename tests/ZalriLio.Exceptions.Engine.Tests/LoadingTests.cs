@@ -166,26 +166,43 @@ namespace ZalriLio.Exceptions.Engine.Tests
         public void SavesLoadsAndPrunesTheAnalysisCache()
         {
             string directory = Path.Combine(CacheRoot(), "Precomputed");
+            string copy = Path.Combine(Path.Combine(Path.GetTempPath(), "enga-cache-" + Guid.NewGuid().ToString("N")), "ZalriLio.Samples.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(SamplesPath, copy);
+            DateTime written = new DateTime(2020, 1, 1); // a time Mono sets exactly (it keeps file times to the microsecond)
+            File.SetLastWriteTime(copy, written);
+            string flows = typeof(ZalriLio.Samples.Analysis.Flows).FullName;
             using (IEngineSession session = EngineFactory.CreateSession())
             {
-                session.LoadAssemblyFromFile(SamplesPath);
-                Assert.Contains("System.InvalidOperationException", ThrownBy(session, typeof(Turnstile).FullName, "Turn"));
+                session.LoadAssemblyFromFile(copy);
+                Assert.Contains(typeof(ZalriLio.Samples.Analysis.Fault).FullName, ThrownBy(session, flows, "Throws"));
                 session.SaveCache();
             }
             string[] saved = Directory.GetFiles(directory, "ZalriLio.Samples-0.0.0.0*.precomputed");
             Assert.Single(saved);
             string precomputed = saved[0];
 
+            // Throws no longer throws, but keeps the saved write time: only the cache still says it does.
+            using (ModuleDefinition module = ModuleDefinition.ReadModule(new MemoryStream(File.ReadAllBytes(copy))))
+            {
+                MethodBody throws = module.GetType(flows).Methods[0].Body;
+                throws.Instructions.Clear();
+                throws.GetILProcessor().Emit(OpCodes.Ret);
+                module.Write(copy);
+            }
+            File.SetLastWriteTime(copy, written);
+
             using (IEngineSession session = EngineFactory.CreateSession())
             {
-                session.LoadAssemblyFromFile(SamplesPath);
+                session.LoadAssemblyFromFile(copy);
                 session.LoadCache();
-                Assert.Contains("System.InvalidOperationException", ThrownBy(session, typeof(Turnstile).FullName, "Turn"));
+                Assert.Contains(typeof(ZalriLio.Samples.Analysis.Fault).FullName, ThrownBy(session, flows, "Throws"));
 
                 File.SetLastAccessTime(precomputed, DateTime.Now.AddDays(-30));
                 session.PruneCache(TimeSpan.FromDays(7));
             }
             Assert.False(File.Exists(precomputed));
+            Directory.Delete(Path.GetDirectoryName(copy), true);
         }
 
         [Fact]
