@@ -20,20 +20,22 @@ namespace ZalriLio.Gui.Tests
             get { return AppDomain.CurrentDomain.BaseDirectory; }
         }
 
-        /// <summary>The command lines of the running devenv.exe stand-ins.</summary>
+        /// <summary>The command lines of the devenv.exe stand-ins this test process started; each is ended.</summary>
         private static List<string> DevenvCommandLines()
         {
+            string self = System.Diagnostics.Process.GetCurrentProcess().Id.ToString();
             List<string> found = new List<string>();
             foreach (string dir in Directory.GetDirectories("/proc"))
             {
                 try
                 {
                     string line = File.ReadAllText(Path.Combine(dir, "cmdline")).Replace('\0', ' ');
-                    if (line.Contains("devenv.exe"))
+                    // The parent's id is the second field after the command name (in parentheses) in stat.
+                    string stat = File.ReadAllText(Path.Combine(dir, "stat"));
+                    if (line.Contains("devenv.exe") && stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1] == self)
                     {
                         found.Add(line);
-                        if (Path.GetFileName(dir) != "self")
-                            System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(dir))).Kill();
+                        System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(dir))).Kill();
                     }
                 }
                 catch (Exception)
