@@ -259,6 +259,7 @@ namespace DevExpress.XtraEditors
 
 		public LabelControl()
 		{
+			AutoSize = true;
 			m_Appearance.Changed += Appearance_Changed;
 		}
 
