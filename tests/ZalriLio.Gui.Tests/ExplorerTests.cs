@@ -110,6 +110,31 @@ namespace ZalriLio.Gui.Tests
         }
 
         [Fact]
+        public void RemoveAllLeavesNoSearchResultOfTheRemovedAssemblies()
+        {
+            Gui.Run(delegate(Gui gui)
+            {
+                gui.AddSamples();
+                SearchControl search = ((SearchBar)Gui.Field(gui.Form, "m_SearchBar")).GetSearchControl();
+                search.Controls["m_QueryBox"].Text = "QuokkaLedger";
+                ListView results = (ListView)((SearchResultsPanel)Gui.Field(gui.Form, "m_SearchResultsPanel")).GetResultsList().Controls["m_List"];
+                System.DateTime next = System.DateTime.MinValue;
+                gui.WaitUntil(delegate
+                {
+                    if (results.Items.Count == 0 && System.DateTime.Now > next)
+                    {
+                        search.CompleteSearch();
+                        next = System.DateTime.Now.AddSeconds(2);
+                    }
+                    return results.Items.Count > 0;
+                }, "the search finds QuokkaLedger");
+
+                Gui.Call(gui.Form, "RemoveAllAssembliesMenuItem_Click", null, null);
+                gui.WaitUntil(delegate { return results.Items.Count == 0; }, "the results list no class of the removed assembly");
+            });
+        }
+
+        [Fact]
         public void RemoveAllEmptiesTheExplorer()
         {
             Gui.Run(delegate(Gui gui)

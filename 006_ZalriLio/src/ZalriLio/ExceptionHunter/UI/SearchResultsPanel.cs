@@ -213,9 +213,13 @@ namespace ZalriLio.ExceptionHunter.UI
 			List<object> results = new List<object>();
 			try
 			{
+				// The engine still holds the assemblies removed from the session: list only what the session holds
+				List<string> held = new List<string>();
+				foreach (IPortableExecutable assembly in session.Assemblies)
+					held.Add(assembly.FullName);
 				foreach (object match in session.EngineSession.GetSessionSearcher().MatchesForPhrase(query))
 				{
-					if (match is IAssembly || match is ZalriLio.Exceptions.Engine.INamespace || match is IClass || match is IClassMethod)
+					if ((match is IAssembly || match is ZalriLio.Exceptions.Engine.INamespace || match is IClass || match is IClassMethod) && held.Contains(FullAssemblyNameOf(match)))
 					{
 						results.Add(match);
 						if (results.Count >= MaxResults)
@@ -289,6 +293,17 @@ namespace ZalriLio.ExceptionHunter.UI
 				return ((IAssembly)match).FullName;
 			if (match is ZalriLio.Exceptions.Engine.INamespace)
 				return ((ZalriLio.Exceptions.Engine.INamespace)match).Assembly.Name;
+			if (match is IClass)
+				return ((IClass)match).AssemblyName;
+			return ((IClassMethod)match).Class.AssemblyName;
+		}
+
+		private static string FullAssemblyNameOf(object match)
+		{
+			if (match is IAssembly)
+				return ((IAssembly)match).FullName;
+			if (match is ZalriLio.Exceptions.Engine.INamespace)
+				return ((ZalriLio.Exceptions.Engine.INamespace)match).Assembly.FullName;
 			if (match is IClass)
 				return ((IClass)match).AssemblyName;
 			return ((IClassMethod)match).Class.AssemblyName;
