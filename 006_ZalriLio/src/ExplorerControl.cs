@@ -706,6 +706,8 @@ internal class ExplorerControl : XtraUserControl
                 ex = e;
             }
         }
+        if (ex is MethodAnalysisCancelledException)
+            return;
 
         LoadDropdownAndShowPanel(populateDropdown, goToBreadcrumb, m_MethodBreadcrumb, populateDropdown ? GetMethodItems(m_MethodsDropdown.GetParentType(), method) : null, m_MethodView, method);
 
@@ -989,6 +991,8 @@ internal class ExplorerControl : XtraUserControl
         {
             ex = e;
         }
+        if (ex is MethodAnalysisCancelledException)
+            return;
 
         ItemSelection data = GetMethodItems(type, method);
         Invoke(new MethodSelectionHandler(ShowMethod), new Object[] { method, data.ItemList, data.SelectedItem });

@@ -147,8 +147,10 @@ namespace ZalriLio.ExceptionHunter.UI
 
 				roots = m_UnhandledExceptions.Roots;
 			}
-			catch (Exception)
+			catch (Exception e)
 			{
+				if (e is MethodAnalysisCancelledException)
+					m_Method = null;
 				m_UnhandledExceptions = null;
 				throw;
 			}
