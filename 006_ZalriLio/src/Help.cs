@@ -2,6 +2,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 
 using ZalriLio.ExceptionHunter.UI.Help;
+using ZalriLio.Shared.Utils;
 
 internal static class ControlHelp
 {
@@ -17,17 +18,18 @@ internal static class ControlHelp
 }
 
 
+// WebPage.Open in place of Process.Start, which fails for an address under Mono on Linux
 internal static class WebLinks
 {
 	/// <summary> Launch the forum page  </summary>
 	static public void OpenForum()
 	{
-		Browser.Open("http://www.vendor.example/ExceptionHunter/Forum/v1");
+		WebPage.Open("http://www.vendor.example/ExceptionHunter/Forum/v1");
 	}
 
 	/// <summary> Launch the purchase page   </summary>
 	static public void BuyNow()
 	{
-		Browser.Open("http://www.vendor.example/ExceptionHunter/BuyNow");
+		WebPage.Open("http://www.vendor.example/ExceptionHunter/BuyNow");
 	}
 }

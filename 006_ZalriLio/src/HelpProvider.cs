@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using ZalriLio.ExceptionHunter.UI.Help;
+using ZalriLio.Shared.Utils;
 
 /// <summary>
 /// Opens the program's help (HTML pages in the Help folder beside the program) at a topic.
@@ -43,6 +44,6 @@ internal static class HelpProvider
 			MessageBox.Show(control, string.Format("The help file {0} could not be found.", file), "Exception Hunter", MessageBoxButtons.OK, MessageBoxIcon.Error);
 			return;
 		}
-		Browser.Open(new Uri(file).AbsoluteUri);
+		WebPage.Open(new Uri(file).AbsoluteUri);
 	}
 }
