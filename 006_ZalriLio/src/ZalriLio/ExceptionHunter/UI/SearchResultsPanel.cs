@@ -219,7 +219,7 @@ namespace ZalriLio.ExceptionHunter.UI
 					held.Add(assembly.FullName);
 				foreach (object match in session.EngineSession.GetSessionSearcher().MatchesForPhrase(query))
 				{
-					if ((match is IAssembly || match is ZalriLio.Exceptions.Engine.INamespace || match is IClass || match is IClassMethod) && held.Contains(FullAssemblyNameOf(match)))
+					if ((match is IAssembly || match is ZalriLio.Exceptions.Engine.INamespace || match is IClass || match is IClassMethod) && held.Contains(AssemblyOf(match)))
 					{
 						results.Add(match);
 						if (results.Count >= MaxResults)
@@ -288,17 +288,6 @@ namespace ZalriLio.ExceptionHunter.UI
 		}
 
 		private static string AssemblyOf(object match)
-		{
-			if (match is IAssembly)
-				return ((IAssembly)match).FullName;
-			if (match is ZalriLio.Exceptions.Engine.INamespace)
-				return ((ZalriLio.Exceptions.Engine.INamespace)match).Assembly.Name;
-			if (match is IClass)
-				return ((IClass)match).AssemblyName;
-			return ((IClassMethod)match).Class.AssemblyName;
-		}
-
-		private static string FullAssemblyNameOf(object match)
 		{
 			if (match is IAssembly)
 				return ((IAssembly)match).FullName;
