@@ -36,6 +36,7 @@ namespace ZalriLio.ExceptionHunter.UI
 			m_Tree.Name = "m_Tree";
 			m_Tree.NodeMouseDoubleClick += new TreeNodeMouseClickEventHandler(OnNodeDoubleClick);
 			m_Tree.KeyDown += new KeyEventHandler(OnTreeKeyDown);
+			m_Tree.BeforeExpand += new TreeViewCancelEventHandler(OnTreeBeforeExpand);
 			m_MessagePanel.Dock = DockStyle.Fill;
 			m_MessagePanel.BackColor = SystemColors.Window;
 			m_MessagePanel.Name = "m_MessagePanel";
@@ -86,7 +87,6 @@ namespace ZalriLio.ExceptionHunter.UI
 					return;
 				foreach (ITraceNode trace in traces)
 					AddNode(m_Tree.Nodes, trace);
-				m_Tree.ExpandAll();
 			}
 			finally
 			{
@@ -109,10 +109,20 @@ namespace ZalriLio.ExceptionHunter.UI
 				node.ForeColor = SystemColors.GrayText;
 			parent.Add(node);
 			if (trace.HasChildren && trace.Children != null)
-			{
-				foreach (ITraceNode child in trace.Children)
-					AddNode(node.Nodes, child);
-			}
+				node.Nodes.Add(new TreeNode());
+		}
+
+		/// <summary>
+		/// Builds a frame's children when it is first expanded (in place of the empty node that
+		/// stands for them): the whole tree of a call into the framework can be millions of frames.
+		/// </summary>
+		private void OnTreeBeforeExpand(object sender, TreeViewCancelEventArgs e)
+		{
+			if (e.Node.Nodes.Count != 1 || e.Node.Nodes[0].Tag != null)
+				return;
+			e.Node.Nodes.Clear();
+			foreach (ITraceNode child in ((ITraceNode)e.Node.Tag).Children)
+				AddNode(e.Node.Nodes, child);
 		}
 
 		private static string FrameText(ITraceNode trace)
