@@ -33,6 +33,7 @@ internal sealed class AssemblyLocator : IDisposable
 	private Thread m_SearchThread;
 	private bool m_SearchAgain;
 	private volatile bool m_Stopping;
+	private volatile bool m_Locating;
 	private bool m_Disposed;
 
 	public event EventHandler LocatorDidStart;
@@ -201,8 +202,12 @@ internal sealed class AssemblyLocator : IDisposable
 					string path = m_Engine.LocateAssembly(name);
 					if (path != null && File.Exists(path))
 					{
-						m_Engine.QueueTask(m_Engine.LoadAssemblyFromFileTask(path));
-						located = true;
+						// While the Locate dialog is open only its OK loads what is located.
+						if (!m_Locating)
+						{
+							m_Engine.QueueTask(m_Engine.LoadAssemblyFromFileTask(path));
+							located = true;
+						}
 					}
 					else
 					{
@@ -334,7 +339,10 @@ internal sealed class AssemblyLocator : IDisposable
 			form.ResolvedIcon = m_LoadedImage;
 			form.UnresolvedIcon = m_UnresolvedImage;
 			form.Engine = this;
-			if (form.ShowDialog(owner) != DialogResult.OK)
+			m_Locating = true;
+			DialogResult result = form.ShowDialog(owner);
+			m_Locating = false;
+			if (result != DialogResult.OK)
 				return false;
 		}
 		lock (m_Lock)
