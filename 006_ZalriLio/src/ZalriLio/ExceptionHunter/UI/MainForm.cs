@@ -769,8 +769,8 @@ namespace ZalriLio.ExceptionHunter.UI
 				
 				CreateNewSession(m_Session.EngineSession.AnalysisOptions.FrameworkVersion);
 
-				// Reset options controls to their previous settings.
-				AnalysisOptionsDialog.LoadOptions(m_Session.EngineSession.AnalysisOptions, m_Options);
+				// The new session takes the options chosen in the dialog.
+				m_Options.ApplyTo(m_Session.EngineSession.AnalysisOptions);
 			}
 			else
 			{
