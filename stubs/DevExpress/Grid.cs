@@ -615,7 +615,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			appearance.Font = e.CellStyle.Font;
 			object value = GetValue(m_Rows[e.RowIndex], column.FieldName);
 			string text = column.ColumnEdit is RepositoryItemCheckEdit ? string.Empty : GetDisplayText(column, e.RowIndex, value);
-			e.PaintBackground(e.CellBounds, selected);
+			// Mono's PaintBackground leaves the selection background out: ask for it as a part.
+			e.Paint(e.CellBounds, DataGridViewPaintParts.Background | DataGridViewPaintParts.Border | (selected ? DataGridViewPaintParts.SelectionBackground : DataGridViewPaintParts.None));
 			RowCellCustomDrawEventArgs args = new RowCellCustomDrawEventArgs(e.Graphics, e.CellBounds, appearance, e.RowIndex, column, value, text);
 			handler(this, args);
 			if (!args.Handled)
