@@ -96,7 +96,8 @@ internal class OptionsPanel : UserControl, IOptionPanel
       list.DropDownStyle = ComboBoxStyle.DropDownList;
       foreach (object item in Enum.GetValues( type ))
          {
-         if (item.ToString() != "UseOptions")
+         // GetValues lists a value once for each of its names (the enum has aliases): add it once.
+         if (item.ToString() != "UseOptions" && !list.Items.Contains( item ))
             list.Items.Add( item );
          }
       list.SelectedItem = option.Value;
