@@ -182,7 +182,13 @@ internal sealed class AssemblyLocator : IDisposable
 		}
 		m_Events.Fire(EventSearchStarted, this, EventArgs.Empty);
 		Raise(LocatorDidStart);
-		m_SearchThread.Start();
+		// Started under the lock, and not once disposed: Dispose joins only a started thread (Mono
+		// crashes in a Join that meets the thread's Start).
+		lock (m_Lock)
+		{
+			if (!m_Disposed)
+				m_SearchThread.Start();
+		}
 	}
 
 	private void Search()
@@ -448,7 +454,7 @@ internal sealed class AssemblyLocator : IDisposable
 			search = m_SearchThread;
 		}
 		m_Engine.ProcessingFinished -= m_ProcessingFinishedHandler;
-		if (search != null)
+		if (search != null && search.IsAlive)
 		{
 			m_Stopping = true;
 			try
