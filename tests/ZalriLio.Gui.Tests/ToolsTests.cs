@@ -151,6 +151,37 @@ namespace ZalriLio.Gui.Tests
             return userPath;
         }
 
+        /// <summary>Opens the file in the next file dialog of the given title once it shows.</summary>
+        private static void OpenWhenAsked(string title, string path)
+        {
+            System.Windows.Forms.Timer files = new System.Windows.Forms.Timer();
+            files.Interval = 200;
+            files.Tick += delegate
+            {
+                foreach (Form open in Application.OpenForms)
+                {
+                    if (open.Text != title)
+                        continue;
+                    files.Stop();
+                    foreach (Control control in open.Controls)
+                    {
+                        if (control is ComboBox && control.Text.Length == 0)
+                        {
+                            control.Text = path;
+                            break;
+                        }
+                    }
+                    foreach (Control control in open.Controls)
+                    {
+                        if (control is Button && control.Text == "Open")
+                            ((Button)control).PerformClick();
+                    }
+                    return;
+                }
+            };
+            files.Start();
+        }
+
         [Fact]
         public void LocatingAMissingReferenceLoadsIt()
         {
@@ -165,39 +196,53 @@ namespace ZalriLio.Gui.Tests
                 // The Locate dialog: locate the file (in the file dialog), then OK.
                 Gui.WhenShown(delegate(LocatorForm form)
                 {
-                    System.Windows.Forms.Timer files = new System.Windows.Forms.Timer();
-                    files.Interval = 200;
-                    files.Tick += delegate
-                    {
-                        foreach (Form open in Application.OpenForms)
-                        {
-                            if (open.Text != "Locate ZalriLio.Missing")
-                                continue;
-                            files.Stop();
-                            foreach (Control control in open.Controls)
-                            {
-                                if (control is ComboBox && control.Text.Length == 0)
-                                {
-                                    control.Text = missingPath;
-                                    break;
-                                }
-                            }
-                            foreach (Control control in open.Controls)
-                            {
-                                if (control is Button && control.Text == "Open")
-                                    ((Button)control).PerformClick();
-                            }
-                            return;
-                        }
-                    };
-                    files.Start();
+                    OpenWhenAsked("Locate ZalriLio.Missing", missingPath);
                     form.LocateAssembly("ZalriLio.Missing, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null");
+                    gui.WaitUntil(delegate
+                    {
+                        foreach (MissingAssembly missing in (AssemblyList)Gui.Field(form, "m_MissingAssemblies"))
+                            if (missing.Resolved)
+                                return true;
+                        return false;
+                    }, "the dialog shows the assembly located");
                     Gui.Call(form, "m_OkButton_Click", null, EventArgs.Empty);
                 });
                 Gui.Call(gui.Form, "m_LocateAssembliesMenuItem_Click", null, null);
 
                 IExceptionHunterSession session = (IExceptionHunterSession)Gui.Field(gui.Form, "m_Session");
                 gui.WaitUntil(delegate { return session.EngineSession.IsAssemblyLoaded("ZalriLio.Missing, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null"); }, "the located assembly is loaded");
+            });
+        }
+
+        [Fact]
+        public void CancelInTheLocateDialogLeavesALocatedAssemblyUnloaded()
+        {
+            string missingPath;
+            string userPath = WriteAssemblyWithMissingReference(out missingPath);
+            string missingName = "ZalriLio.Missing, Version=1.0.0.0, Culture=neutral, PublicKeyToken=null";
+            Gui.Run(delegate(Gui gui)
+            {
+                Gui.Call(gui.Form, "AddSessionAssembliesAndReferences", new string[] { userPath }, false);
+                DevExpress.XtraBars.BarButtonItem locate = (DevExpress.XtraBars.BarButtonItem)Gui.Field(gui.Form, "m_LocateAssembliesMenuItem");
+                gui.WaitUntil(delegate { return locate.Enabled; }, "the locator finds the missing reference");
+                IExceptionHunterSession session = (IExceptionHunterSession)Gui.Field(gui.Form, "m_Session");
+                AssemblyLocator locator = (AssemblyLocator)Gui.Field(gui.Form, "m_AssemblyLocator");
+
+                // Locate the file, let the background search go over it, then Cancel.
+                Gui.WhenShown(delegate(LocatorForm form)
+                {
+                    OpenWhenAsked("Locate ZalriLio.Missing", missingPath);
+                    form.LocateAssembly(missingName);
+                    gui.WaitUntil(delegate { return !locator.LocatorIsBusy; }, "the search ends");
+                    session.EngineSession.WaitForTasks();
+                    ((Button)Gui.Field(form, "m_CancelButton")).PerformClick();
+                });
+                Gui.Call(gui.Form, "m_LocateAssembliesMenuItem_Click", null, null);
+
+                gui.WaitUntil(delegate { return !locator.LocatorIsBusy; }, "the search ends");
+                session.EngineSession.WaitForTasks();
+                Assert.False(session.EngineSession.IsAssemblyLoaded(missingName));
+                Assert.Contains(missingName, locator.NamesOfAvailableAssemblies);
             });
         }
 
@@ -246,5 +291,6 @@ namespace ZalriLio.Gui.Tests
                 gui.WaitUntil(delegate { return gui.Shown is ExceptionInfoView && !gui.HierarchyNames().Contains("System.NullReferenceException"); }, "the analysis leaves NullReferenceException out");
             });
         }
+
     }
 }
