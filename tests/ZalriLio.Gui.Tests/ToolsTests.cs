@@ -292,5 +292,34 @@ namespace ZalriLio.Gui.Tests
             });
         }
 
+        [Fact]
+        public void AFrameworkVersionChosenInTheDialogStaysChosen()
+        {
+            Gui.Run(delegate(Gui gui)
+            {
+                Gui.WhenShown(delegate(OptionsDialog dialog)
+                {
+                    ((ComboBox)dialog.Controls.Find("m_FrameworkVersion", true)[0]).SelectedItem = ZalriLio.Exceptions.Engine.NetFrameworkVersion.Net35;
+                    ((CheckBox)dialog.Controls.Find("m_DetectNullReferenceExceptions", true)[0]).Checked = false;
+                    Gui.Call(dialog, "OnOkButtonClick", null, EventArgs.Empty);
+                });
+                Gui.Call(gui.Form, "OptionsMenuItem_ItemClick", null, null);
+                object session = Gui.Field(gui.Form, "m_Session");
+
+                // The dialog opens again with what was chosen, and Cancel starts no other session.
+                object shown = null;
+                bool detect = true;
+                Gui.WhenShown(delegate(OptionsDialog dialog)
+                {
+                    shown = ((ComboBox)dialog.Controls.Find("m_FrameworkVersion", true)[0]).SelectedItem;
+                    detect = ((CheckBox)dialog.Controls.Find("m_DetectNullReferenceExceptions", true)[0]).Checked;
+                    ((Button)Gui.Field(dialog, "m_CancelButton")).PerformClick();
+                });
+                Gui.Call(gui.Form, "OptionsMenuItem_ItemClick", null, null);
+                Assert.Equal(ZalriLio.Exceptions.Engine.NetFrameworkVersion.Net35, shown);
+                Assert.False(detect);
+                Assert.Same(session, Gui.Field(gui.Form, "m_Session"));
+            });
+        }
     }
 }
