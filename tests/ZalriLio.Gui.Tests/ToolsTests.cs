@@ -299,11 +299,6 @@ namespace ZalriLio.Gui.Tests
         {
             Gui.Run(delegate(Gui gui)
             {
-                // The start-up work ends first (a new session while the locator searches can crash Mono in its Join).
-                ((IExceptionHunterSession)Gui.Field(gui.Form, "m_Session")).EngineSession.WaitForTasks();
-                AssemblyLocator locator = (AssemblyLocator)Gui.Field(gui.Form, "m_AssemblyLocator");
-                gui.WaitUntil(delegate { return !locator.LocatorIsBusy; }, "the locator is idle");
-
                 Gui.WhenShown(delegate(OptionsDialog dialog)
                 {
                     ((ComboBox)dialog.Controls.Find("m_FrameworkVersion", true)[0]).SelectedItem = ZalriLio.Exceptions.Engine.NetFrameworkVersion.Net35;
