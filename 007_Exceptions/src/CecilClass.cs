@@ -138,7 +138,19 @@ internal partial class CecilClass : ILoadedType, IType, IClass, IDescribedObject
         {
             return new PointerTypeModel(TypeCatalog.GetInstance());
         }
-        return routeFinder.TypeWithName(reference.FullName, string.Intern((assemblyNameReference != null) ? assemblyNameReference.FullName : (module != null) ? module.Assembly.Name.FullName : ""));
+        string assemblyName = string.Intern((assemblyNameReference != null) ? assemblyNameReference.FullName : (module != null) ? module.Assembly.Name.FullName : "");
+        IType type = routeFinder.TypeWithName(reference.FullName, assemblyName);
+        if (type != null)
+        {
+            return type;
+        }
+        // A type of an assembly that isn't loaded comes back as a class that names itself and holds nothing.
+        var named = new TypeDefinition(string.Empty, reference.FullName, TypeAttributes.Class);
+        foreach (GenericParameter genericParameter in reference.GenericParameters)
+        {
+            named.GenericParameters.Add(new GenericParameter(genericParameter.Name, named));
+        }
+        return named.HasGenericParameters ? new OpenGenericClass(named, routeFinder, assemblyName) : new CecilClass(named, routeFinder, assemblyName);
     }
 
     internal static IMethodReference ResolveMethod(MethodReference reference, ITypeResolver routeFinder)

@@ -94,20 +94,21 @@ namespace ZalriLio.Exceptions.Engine.Tests
         }
 
         [Fact]
-        public void AMethodCallingIntoAMissingAssemblyStillReportsItsOwnThrow()
+        public void AMethodUsingAMissingAssemblyStillReportsItsOwnThrow()
         {
             string directory = Path.Combine(Path.GetTempPath(), "enga-missing-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(directory);
             string path = Path.Combine(directory, "Caller.dll");
             using (AssemblyDefinition caller = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition("Caller", new Version(1, 0)), "Caller", ModuleKind.Dll))
             {
-                // static void Run(string s) { if (s == null) throw new ArgumentNullException("s"); Absent.Helper.Work(); }
+                // static void Run(string s, Absent.Money m) { if (s == null) throw new ArgumentNullException("s"); Absent.Helper.Work(); }
                 ModuleDefinition module = caller.MainModule;
                 AssemblyNameReference absent = new AssemblyNameReference("Absent.Library", new Version(1, 0, 0, 0));
                 module.AssemblyReferences.Add(absent);
                 TypeDefinition runner = new TypeDefinition("Caller", "Runner", TypeAttributes.Public | TypeAttributes.Class, module.TypeSystem.Object);
                 MethodDefinition run = new MethodDefinition("Run", MethodAttributes.Public | MethodAttributes.Static, module.TypeSystem.Void);
                 run.Parameters.Add(new ParameterDefinition("s", ParameterAttributes.None, module.TypeSystem.String));
+                run.Parameters.Add(new ParameterDefinition("m", ParameterAttributes.None, new TypeReference("Absent", "Money", module, absent)));
                 ILProcessor il = run.Body.GetILProcessor();
                 Instruction call = il.Create(OpCodes.Call, new MethodReference("Work", module.TypeSystem.Void, new TypeReference("Absent", "Helper", module, absent)));
                 il.Emit(OpCodes.Ldarg_0);

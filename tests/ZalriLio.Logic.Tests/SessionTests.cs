@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
 using Xunit;
 using ZalriLio.ExceptionHunter.Logic;
 using ZalriLio.Exceptions.Code.Interfaces;
@@ -117,6 +119,52 @@ namespace ZalriLio.Logic.Tests
                 Assert.False(added[2].IsUserAdded);
 
                 Assert.Equal(0, fresh.AddSessionAssembliesAndReferences(new string[] { SamplesPath }));
+            }
+        }
+
+        [Fact]
+        public void ATypeWithAParameterOfAMissingAssemblyListsItsMethods()
+        {
+            // class Till.Register { int Total(Absent.Money money, int count) { return count; } }
+            string path = Path.Combine(Path.Combine(Path.GetTempPath(), "logic-missing-" + Guid.NewGuid().ToString("N")), "Till.dll");
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (AssemblyDefinition till = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition("Till", new Version(1, 0)), "Till", ModuleKind.Dll))
+            {
+                ModuleDefinition module = till.MainModule;
+                AssemblyNameReference absent = new AssemblyNameReference("Absent.Library", new Version(1, 0, 0, 0));
+                module.AssemblyReferences.Add(absent);
+                TypeDefinition register = new TypeDefinition("Till", "Register", TypeAttributes.Public | TypeAttributes.Class, module.TypeSystem.Object);
+                MethodDefinition total = new MethodDefinition("Total", MethodAttributes.Public, module.TypeSystem.Int32);
+                total.Parameters.Add(new ParameterDefinition("money", ParameterAttributes.None, new TypeReference("Absent", "Money", module, absent)));
+                total.Parameters.Add(new ParameterDefinition("count", ParameterAttributes.None, module.TypeSystem.Int32));
+                total.Body.GetILProcessor().Emit(OpCodes.Ldarg_2);
+                total.Body.GetILProcessor().Emit(OpCodes.Ret);
+                register.Methods.Add(total);
+                module.Types.Add(register);
+                till.Write(path);
+            }
+            try
+            {
+                using (IExceptionHunterSession fresh = ExceptionHunterSessionFactory.CreateSession())
+                {
+                    // As the main window sets it.
+                    fresh.EngineSession.AnalysisOptions.AllowMissingDependencies = true;
+                    fresh.AddSessionAssembliesAndReferences(new string[] { path });
+                    IType type = null;
+                    foreach (IPortableExecutable pe in fresh.Assemblies)
+                    {
+                        if (pe.Name == "Till")
+                        {
+                            type = pe["Till"]["Register"];
+                        }
+                    }
+                    Assert.Contains("ToString", Names(type.Methods));
+                    Assert.Equal("Total(Money, Int32) : Int32", MethodSignatureFactory.Get().GetShortTruncatedSignatureReturnTypeLast(type["Total"][0]));
+                }
+            }
+            finally
+            {
+                Directory.Delete(Path.GetDirectoryName(path), true);
             }
         }
 
