@@ -239,7 +239,11 @@ internal sealed class LanguageItem : UserControl
     {
         if(radioButton.Checked)
         {
-            CheckedChanged(this, null);
+            EventHandler handler = CheckedChanged;
+            if(handler != null)
+            {
+                handler(this, null);
+            }
         }
     }
 
