@@ -117,6 +117,16 @@ namespace PInvokeDotNetAddIn.Tests
 		}
 
 		[Fact]
+		public void ASecondConnectionOfTheSameAddInBuildsTheMenuAgain()
+		{
+			Array custom = new object[0];
+			((Extensibility.IDTExtensibility2)m_AddIn.Object).OnConnection(m_Dte.Proxy, Extensibility.ext_ConnectMode.ext_cm_AfterStartup, m_AddIn.Proxy, ref custom);
+
+			Assert.Single(m_Dte.MenuBar.Items);
+			Assert.Equal(2, m_Dte.MenuBar.Items[0].Bar.Items.Length);
+		}
+
+		[Fact]
 		public void UnloadDeletesTheCommands()
 		{
 			m_Dte.UnloadAddIn(m_AddIn);

@@ -24,7 +24,7 @@ namespace PInvokeDotNetAddIn
 	public sealed class Connect : IDTExtensibility2, IDTCommandTarget
 	{
 		/// <summary>
-		/// Created once per instance and reused if OnConnection runs again on the same object.
+		/// Created in OnConnection, and created again if a later call removes the earlier menu.
 		/// </summary>
 		CommandBar _commandBar;
 		_DTE _applicationObject;
@@ -48,6 +48,7 @@ namespace PInvokeDotNetAddIn
 				if (c.Caption == "P&Invoke.net")
 				{
 					((CommandBarPopup)c).Delete(true);
+					this._commandBar = null;
 				}
 			}
 
