@@ -92,6 +92,7 @@ sealed class SearchService {
                                 MessageBoxButtons.OK,
 		                        MessageBoxIcon.Warning);
 			}
+			serviceFinishedLoading.Set();
 		}
 	}
 
@@ -133,10 +134,10 @@ sealed class SearchService {
 			// on the worker thread.
 			ModuleGroup[] entries = ((SearchFunctionsDelegate)aResult.AsyncDelegate).EndInvoke(result);
 			InsertForm.Singleton.SearchResultsWrite(entries);
-			// With zero hits the list is still rewritten, but no status change or selection
+			InsertForm.Singleton.StatusOn(State.WorkComplete);
+			// With zero hits the list is still rewritten, but no selection
 			// follows.
 			if (entries.Length > 0) {
-				InsertForm.Singleton.StatusOn(State.WorkComplete);
 				InsertForm.Singleton.SelectModuleFunction();
 			}
 		} catch (PInvokeServiceException ex) {
@@ -232,12 +233,18 @@ sealed class SearchService {
 		} catch (Exception ex) {
 			try {
 				EventLog.WriteEntry("PInvoke.net", "Exception getting signatures: " + ex.Message + "\n\n" + ex.StackTrace, EventLogEntryType.Error);
+				MessageBox.Show(
+                    String.Format("There was a problem retrieving signatures:  {0}", ex.Message),
+                    "PInvoke.net",
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Warning);
 			} catch {
 				MessageBox.Show("Exception getting signatures: " + ex.Message + "\n\n" + ex.StackTrace, 
                                 "PInvoke.net",
 								MessageBoxButtons.OK,
 		                        MessageBoxIcon.Warning);
 			}
+			InsertForm.Singleton.StatusOn(State.Error);
 		}
 	}
 	public static void HandleLanguageChanged(Language language) {}
@@ -328,8 +335,10 @@ sealed class SearchService {
 			if (_serviceUrl == null) {
 				try {
 					RegistryKey key = Registry.LocalMachine.OpenSubKey(WEB_SERVICE_URL_REG_KEY, false);
-					if (key != null)
+					if (key != null) {
 						_serviceUrl = key.GetValue(WEB_SERVICE_URL_REG_VALUE, WEB_SERVICE_URL_DEFAULT_VALUE).ToString();
+						key.Close();
+					}
 					else
 						_serviceUrl = key.GetValue(WEB_SERVICE_URL_REG_VALUE, WEB_SERVICE_URL_DEFAULT_VALUE).ToString();
 				} catch {
