@@ -51,33 +51,37 @@ namespace ZalriLio.Util
 
 		private void InitialiseLevels()
 		{
-			if(levelList!=null)
+			lock(instanceReserved)
 			{
-				return;
-			}
-
-			levelList=new List<Level>();
-			levelMap=new Dictionary<string,Level>(StringComparer.Create(CultureInfo.InvariantCulture, true));
-
-			Type levType=typeof(Level);
-			MemberInfo[] levMembers=levType.FindMembers(
-					MemberTypes.Field,
-					BindingFlags.Public|BindingFlags.Static,
-					IsLevelField,
-					null
-				);
-			foreach(MemberInfo m in levMembers)
-			{
-				FieldInfo fi=(FieldInfo)m;	// we know it's FieldInfo from earlier filter
-				Level lvl=fi.GetValue(null) as Level;
-				if(null!=lvl)
+				if(levelList!=null)
 				{
-					levelList.Add(lvl);
-					levelMap.Add(lvl.Name, lvl);
+					return;
 				}
-			}
 
-			levelList=((List<Level>)levelList).AsReadOnly();
+				List<Level> newList=new List<Level>();
+				Dictionary<string,Level> newMap=new Dictionary<string,Level>(StringComparer.Create(CultureInfo.InvariantCulture, true));
+
+				Type levType=typeof(Level);
+				MemberInfo[] levMembers=levType.FindMembers(
+						MemberTypes.Field,
+						BindingFlags.Public|BindingFlags.Static,
+						IsLevelField,
+						null
+					);
+				foreach(MemberInfo m in levMembers)
+				{
+					FieldInfo fi=(FieldInfo)m;	// we know it's FieldInfo from earlier filter
+					Level lvl=fi.GetValue(null) as Level;
+					if(null!=lvl)
+					{
+						newList.Add(lvl);
+						newMap.Add(lvl.Name, lvl);
+					}
+				}
+
+				levelMap=newMap;
+				levelList=newList.AsReadOnly();
+			}
 		}
 
 		/// <summary>
