@@ -105,9 +105,10 @@ internal sealed class AnalysisMessageTarget : Component, IMessageTarget
 		// re-arms it; for example, add, Clear, add raises NonEmpty twice.
 		if (this.m_WasEmpty && this.m_Messages.Count > 0)
 		{
-			if (this.m_NonEmpty != null)
+			EventHandler nonEmpty = this.m_NonEmpty;
+			if (nonEmpty != null)
 			{
-				this.m_NonEmpty(this, EventArgs.Empty);
+				nonEmpty(this, EventArgs.Empty);
 			}
 			this.m_WasEmpty = false;
 		}
@@ -115,9 +116,10 @@ internal sealed class AnalysisMessageTarget : Component, IMessageTarget
 		{
 			this.m_WasEmpty = true;
 		}
-		if (this.m_Changed != null)
+		EventHandler changed = this.m_Changed;
+		if (changed != null)
 		{
-			this.m_Changed(this, EventArgs.Empty);
+			changed(this, EventArgs.Empty);
 		}
 		// Any change other than an add, such as Clear or a removal during Prune, is reported only
 		// as ListReset; other change types raise no extra event.
@@ -127,15 +129,17 @@ internal sealed class AnalysisMessageTarget : Component, IMessageTarget
 			case ListChangedType.ItemDeleted:
 			case ListChangedType.ItemMoved:
 			case ListChangedType.ItemChanged:
-				if (this.m_ListReset != null)
+				EventHandler listReset = this.m_ListReset;
+				if (listReset != null)
 				{
-					this.m_ListReset(this, EventArgs.Empty);
+					listReset(this, EventArgs.Empty);
 				}
 				break;
 			case ListChangedType.ItemAdded:
-				if (this.m_MessageAdded != null)
+				EventHandler<MessageEventArgs> messageAdded = this.m_MessageAdded;
+				if (messageAdded != null)
 				{
-					this.m_MessageAdded(this, new MessageEventArgs(this.m_Messages[e.NewIndex]));
+					messageAdded(this, new MessageEventArgs(this.m_Messages[e.NewIndex]));
 				}
 				break;
 		}
