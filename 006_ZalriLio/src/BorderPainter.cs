@@ -51,7 +51,7 @@ internal static class BorderPainter
                     (
                         left ? 2 : 0,
                         3,
-                        width - (left ? 3 : 0),
+                        width - (left ? 4 : 0),
                         height - 5
                     );
 
