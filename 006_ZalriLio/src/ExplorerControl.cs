@@ -660,9 +660,10 @@ internal class ExplorerControl : XtraUserControl
             }
             else
             {
-                string errorDetails = BuildExceptionMessage(ex);
+                string errorDetails = BuildExceptionMessage(ex.InnerException);
                 if (errorDetails.Length > 0)
                 {
+                    message.Append("\r\n\r\n");
                     message.Append(errorDetails);
                 }
             }
