@@ -319,8 +319,8 @@ internal class LocatorForm : XtraForm
             {
                 using (var brush = new SolidBrush(e.Appearance.ForeColor))
                 using (var fontBold = new Font(e.Appearance.Font, FontStyle.Regular))
+                using (var format = new StringFormat())
                 {
-                    var format = new StringFormat();
                     format.Alignment = align;
                     format.Trimming = trim;
                     format.LineAlignment = StringAlignment.Center;
