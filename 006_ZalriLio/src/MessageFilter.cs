@@ -17,12 +17,12 @@ internal sealed class MessageFilter : IMessageFilter
 
 	static uint GetMouseX(IntPtr lParam)
 	{
-		return (uint) (lParam.ToInt32() & 0xffff);
+		return unchecked((uint) ((int) lParam.ToInt64() & 0xffff));
 	}
 
 	static uint GetMouseY(IntPtr lParam)
 	{
-		return ((uint) (lParam.ToInt32() & -65536)) >> 0x10;
+		return unchecked((uint) ((int) lParam.ToInt64() & -65536)) >> 0x10;
 	}
 
 	// user32 exists on Windows only; elsewhere (Mono on Linux) the wheel message is left to the
