@@ -165,9 +165,9 @@ internal sealed class MessageView : UserControl
 					RectangleF tf2;
 					SolidBrush brush = new SolidBrush(e.Appearance.ForeColor);
 					Font font = new Font(e.Appearance.Font, FontStyle.Regular);
+					StringFormat format = new StringFormat();
 					try
 					{
-						StringFormat format = new StringFormat();
 						format.Alignment = near;
 						format.Trimming = none;
 						format.LineAlignment = StringAlignment.Center;
@@ -186,6 +186,7 @@ internal sealed class MessageView : UserControl
 					{
 						brush.Dispose();
 						font.Dispose();
+						format.Dispose();
 					}
 				}
 				// Marking the event handled stops the grid from drawing the cell itself, so
