@@ -56,7 +56,10 @@ class ResourceImageCache
 					stream = this.source.GetManifestResourceStream(name);
 					if (stream != null)
 					{
-						image = System.Drawing.Image.FromStream(stream);
+						using (Image loaded = System.Drawing.Image.FromStream(stream))
+						{
+							image = new Bitmap(loaded);
+						}
 						this.cache[name] = image;
 						stream.Close();
 						stream = null;
