@@ -37,16 +37,25 @@ static class RunningDteLocator
 
             while (monikerEnumerator.Next( 1, monikers, out numberOfMonikersFetched ) == 0)
                {
-               UCOMIBindCtx bindCtx;
-               CreateBindCtx( 0, out bindCtx );
+               try
+                  {
+                  UCOMIBindCtx bindCtx;
+                  CreateBindCtx( 0, out bindCtx );
 
-               string displayName;
-               monikers[0].GetDisplayName( bindCtx, null, out displayName );
+                  string displayName;
+                  monikers[0].GetDisplayName( bindCtx, null, out displayName );
 
-               object runningObjectVal;
-               rot.GetObject( monikers[0], out runningObjectVal );
+                  object runningObjectVal;
+                  rot.GetObject( monikers[0], out runningObjectVal );
 
-               result[displayName] = runningObjectVal;
+                  result[displayName] = runningObjectVal;
+                  }
+               catch (COMException)
+                  {
+                  }
+               catch (SEHException)
+                  {
+                  }
                }
             }
          }
