@@ -43,9 +43,16 @@ internal class ToolsBarButton : UserControl
     {
         get
         {
-            if (MouseHoldTracker.IsLeftButtonDown)
+            bool isDown;
+            Point position;
+            lock (MouseHoldTracker.SyncRoot)
             {
-                if (this.ClientRectangle.Contains(this.PointToClient(MouseHoldTracker.MousePosition)))
+                isDown = MouseHoldTracker.IsLeftButtonDown;
+                position = MouseHoldTracker.MousePosition;
+            }
+            if (isDown)
+            {
+                if (this.ClientRectangle.Contains(this.PointToClient(position)))
                 {
                     return true;
                 }
@@ -242,6 +249,7 @@ internal class ToolsBarButton : UserControl
     private static class MouseHoldTracker
     {
         private static readonly Point NotClicking = new Point(int.MinValue, int.MaxValue);
+        internal static readonly object SyncRoot = new object();
         private static bool m_IsMouseDown;
         private static Point m_MousePosition = new Point(int.MinValue, int.MinValue);
         private static int m_Count = -1;
@@ -279,19 +287,22 @@ internal class ToolsBarButton : UserControl
                 return;
             }
 
-            if ((Control.MouseButtons & MouseButtons.Left) == MouseButtons.Left)
+            lock (SyncRoot)
             {
-                if (!m_IsMouseDown)
+                if ((Control.MouseButtons & MouseButtons.Left) == MouseButtons.Left)
                 {
-                    m_IsMouseDown = true;
-                    m_MousePosition = Control.MousePosition;
-                    return;
+                    if (!m_IsMouseDown)
+                    {
+                        m_IsMouseDown = true;
+                        m_MousePosition = Control.MousePosition;
+                        return;
+                    }
                 }
-            }
-            else
-            {
-                m_IsMouseDown = false;
-                m_MousePosition = NotClicking;
+                else
+                {
+                    m_IsMouseDown = false;
+                    m_MousePosition = NotClicking;
+                }
             }
         }
 
