@@ -185,7 +185,7 @@ namespace ZalriLio.ExceptionHunter.UI
 
 		internal void ClearPageHover()
 		{
-			if (!Bounds.Contains(PointToClient(Control.MousePosition))) 
+			if (!ClientRectangle.Contains(PointToClient(Control.MousePosition))) 
 			{
 				foreach (var breadcrumb in _breadcrumbs)
 				{
