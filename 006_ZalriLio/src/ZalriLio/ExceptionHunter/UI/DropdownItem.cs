@@ -44,7 +44,7 @@ namespace ZalriLio.ExceptionHunter.UI
             {
                 return false;
             }
-            return (_Value == item.Value);
+            return object.Equals(_Value, item.Value);
         }
         public override bool Equals(object obj)
         {
