@@ -165,10 +165,9 @@ namespace ZalriLio.ExceptionHunter.UI
 
                 if (m_Tree.Nodes.Count == 0)
                 {
-                    if (m_Tree.Visible)
-                        UpdateTreeVisibility(false);
+                    UpdateTreeVisibility(false);
                 }
-                else if (!m_Tree.Visible)
+                else
                     UpdateTreeVisibility(true);
 			}
 			finally
