@@ -88,7 +88,14 @@ namespace ZalriLio.ExceptionHunter.UI
         catch (System.Runtime.InteropServices.SEHException) { }
         
         if (window != null)
-          return window.Caption;
+        {
+          try
+          {
+            return window.Caption;
+          }
+          catch (System.Runtime.InteropServices.COMException) { }
+          catch (System.Runtime.InteropServices.SEHException) { }
+        }
           
         return runningObjectName;
       }
@@ -277,12 +284,13 @@ namespace ZalriLio.ExceptionHunter.UI
     /// </summary>
     public override bool Equals(object obj)
     {
-      return (CompareTo(obj) == 0);
+      VisualStudioEntry other = obj as VisualStudioEntry;
+      return other != null && (CompareTo(other) == 0);
     }
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return majorVersion.GetHashCode() ^ (minorVersion.GetHashCode() << 16);
     }
   }
 }
