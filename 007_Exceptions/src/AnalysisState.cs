@@ -321,7 +321,8 @@ internal class AnalysisState : IDataFlowState, IMessageReceiver
             }
             foreach (KeyValuePair<Int32, IValueSet> entry in list)
             {
-                IValueSet merged = this.slots[entry.Key];
+                IValueSet own = this.slots[entry.Key];
+                IValueSet merged = ((own == null) || (own == entry.Value)) ? own : own.Clone();
                 for (AnalysisState ancestor = this.parent; (ancestor != null) && (merged == null); ancestor = ancestor.parent)
                 {
                     if (((ancestor.slots != null) && (entry.Key < ancestor.slots.Length)) && (ancestor.slots[entry.Key] != null))
