@@ -318,7 +318,7 @@ internal sealed class AsyncEngineSession : IAsyncEngineSession, IEngineSession, 
 
                 foreach (AsyncTask task in tasks)
                 {
-                    task.TaskComplete = true;
+                    task.TaskComplete = false;
                     task.RaiseTaskFinished (EventArgs.Empty);
                 }
 
@@ -810,9 +810,10 @@ internal sealed class AsyncEngineSession : IAsyncEngineSession, IEngineSession, 
                 if (!eventRaised)
                 {
                     eventRaised = true;
-                    if (processingStarted != null)
+                    EventHandler handler = processingStarted;
+                    if (handler != null)
                     {
-                        processingStarted (this, EventArgs.Empty);
+                        handler (this, EventArgs.Empty);
                     }
                 }
 
@@ -858,13 +859,17 @@ internal sealed class AsyncEngineSession : IAsyncEngineSession, IEngineSession, 
                             }
                         }
 
-                        if (fireEvents && processingFinished != null)
+                        if (fireEvents)
                         {
                             // Make sure that the ProcessingStarted event is raised when we've received a new task
                             eventRaised = false;
 
                             // Tell the handlers that we've done all the available tasks
-                            processingFinished (this, EventArgs.Empty);
+                            EventHandler handler = processingFinished;
+                            if (handler != null)
+                            {
+                                handler (this, EventArgs.Empty);
+                            }
                         }
 
                         // Let anybody know that we are not busy if they are waiting

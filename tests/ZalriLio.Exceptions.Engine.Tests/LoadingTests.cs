@@ -328,7 +328,7 @@ namespace ZalriLio.Exceptions.Engine.Tests
                 session.WaitForTasks();
 
                 Assert.Equal(typeof(Turnstile).Assembly.FullName, running.Result.FullName);
-                Assert.True(waiting.TaskComplete);
+                Assert.False(waiting.TaskComplete);
                 Assert.Null(waiting.Result);
                 Assert.False(waitingStarted);
             }
