@@ -93,9 +93,10 @@ internal abstract class AsyncTask : IAsyncTask, IDisposable
     /// </summary>
     public void RaiseTaskStarted(EventArgs args)
     {
-        if (taskStarted != null)
+        AsyncTaskEventHandler handler = taskStarted;
+        if (handler != null)
         {
-            taskStarted (this, args);
+            handler (this, args);
         }
     }
 
@@ -129,9 +130,10 @@ internal abstract class AsyncTask : IAsyncTask, IDisposable
     /// </summary>
     public void RaisePartialResultsAvailable(EventArgs args)
     {
-        if (partialResultsAvailable != null)
+        AsyncTaskEventHandler handler = partialResultsAvailable;
+        if (handler != null)
         {
-            partialResultsAvailable (this, args);
+            handler (this, args);
         }
     }
 
@@ -156,9 +158,10 @@ internal abstract class AsyncTask : IAsyncTask, IDisposable
     /// </summary>
     public void RaiseTaskFinished(EventArgs args)
     {
-        if (taskFinished != null)
+        AsyncTaskEventHandler handler = taskFinished;
+        if (handler != null)
         {
-            taskFinished (this, args);
+            handler (this, args);
         }
     }
 
@@ -183,9 +186,10 @@ internal abstract class AsyncTask : IAsyncTask, IDisposable
     /// </summary>
     public void RaiseTaskException(EventArgs args)
     {
-        if (taskException != null)
+        AsyncTaskEventHandler handler = taskException;
+        if (handler != null)
         {
-            taskException (this, args);
+            handler (this, args);
         }
     }
 
