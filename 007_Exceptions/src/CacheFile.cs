@@ -121,6 +121,10 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 			store.Seek(listOffset, SeekOrigin.Begin);
 			listOffset = ReadInt32();
 		}
+
+		// New matches and nodes go into fresh sections after all existing ones
+		currentMatchId = (uint)matchDataStarts.Count * 1024;
+		currentId = (uint)nodeDataStarts.Count * 1024;
 	}
 
 	private CacheFile(string path)
