@@ -232,14 +232,14 @@ internal sealed class EngineOptions : IOptions, ICloneable, ICopyable<IOptions>
 
     public EngineOptions CloneSettings()
     {
-        return new EngineOptions { MaxOverrides = this.MaxOverrides, CheckSpecificInstances = this.CheckSpecificInstances, CheckSpecificParameters = this.CheckSpecificParameters, EliminateCodeBranches = this.EliminateCodeBranches, DetectNullReferenceExceptions = this.DetectNullReferenceExceptions, DetectInvalidCastExceptions = this.DetectInvalidCastExceptions, AllowMissingDependencies = this.AllowMissingDependencies, MethodErrorsAreNonFatal = this.MethodErrorsAreNonFatal, FrameworkVersion = this.FrameworkVersion, UseFastMode = this.UseFastMode, IgnoreChattyClasses = this.IgnoreChattyClasses, DoNotFollowGenericInterfaces = this.DoNotFollowGenericInterfaces };
+        return new EngineOptions { MaxOverrides = this.MaxOverrides, CheckSpecificInstances = this.checkSpecificInstances, CheckSpecificParameters = this.checkSpecificParameters, EliminateCodeBranches = this.EliminateCodeBranches, DetectNullReferenceExceptions = this.DetectNullReferenceExceptions, DetectInvalidCastExceptions = this.DetectInvalidCastExceptions, AllowMissingDependencies = this.AllowMissingDependencies, MethodErrorsAreNonFatal = this.MethodErrorsAreNonFatal, FrameworkVersion = this.FrameworkVersion, UseFastMode = this.UseFastMode, IgnoreChattyClasses = this.IgnoreChattyClasses, DoNotFollowGenericInterfaces = this.DoNotFollowGenericInterfaces };
     }
 
     public void CopyValuesFrom(IOptions source)
     {
         this.MaxOverrides = source.MaxOverrides;
-        this.CheckSpecificInstances = source.CheckSpecificInstances;
-        this.CheckSpecificParameters = source.CheckSpecificParameters;
+        this.CheckSpecificInstances = source is EngineOptions ? ((EngineOptions)source).checkSpecificInstances : source.CheckSpecificInstances;
+        this.CheckSpecificParameters = source is EngineOptions ? ((EngineOptions)source).checkSpecificParameters : source.CheckSpecificParameters;
         this.EliminateCodeBranches = source.EliminateCodeBranches;
         this.DetectNullReferenceExceptions = source.DetectNullReferenceExceptions;
         this.DetectInvalidCastExceptions = source.DetectInvalidCastExceptions;
