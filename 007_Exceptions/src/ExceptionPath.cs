@@ -20,7 +20,7 @@ internal sealed class ExceptionPath : IExceptionPath
             throw new ArgumentNullException("source");
 
         this.source = source;
-        this.exceptionClass = null;
+        this.exceptionClass = source.ThrownValues.BaseType as IClass;
         this.typeProvider = typeProvider;
     }
 
