@@ -245,8 +245,12 @@ internal sealed class ExceptionValue : IEquatable<ExceptionValue>
         )
     {
         this.thrownValues = conversionHandler.a(thrownValues);
+        this.hashComputed = false;
         
-        this.method.a( conversionHandler );
+        if ( this.method != null )
+        {
+            this.method.a( conversionHandler );
+        }
     }
 
     public
