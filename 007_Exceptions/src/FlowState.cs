@@ -108,9 +108,9 @@ internal sealed class MethodSignature
 
         if (
             (
-                this.m_returnType == null
-                &&
-                (object)other.m_returnType != (object)this.m_returnType
+                (this.m_returnType == null)
+                !=
+                (other.m_returnType == null)
             )
            )
         {
