@@ -11,7 +11,7 @@ internal sealed class HashAccumulator {
 		
 		int pos = 0;
 		int count = array.Length >> 2;
-		int remainder = count & 0x3;
+		int remainder = array.Length & 0x3;
 		
 		uint x;
 		
@@ -20,7 +20,7 @@ internal sealed class HashAccumulator {
 			x = ((((uint) array[pos + 2]) << 19) | (((uint) array[pos + 3]) << 11)) ^ accumulator;
 			accumulator = (accumulator << 16) ^ x;
 			
-			pos += 2;
+			pos += 4;
 			accumulator = accumulator + (accumulator >> 1);
 			
 			count --;
