@@ -509,6 +509,7 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
 
             IControlState filterControlState = currentEdge.CreateFollowingState();
             filterControlState.EnterCodeBlock(theCatchBlock.FilterBlock);
+            beginningOfFilterOrHandlerEdge = filterControlState;
 
             currentEdge.AddCustomSequence(theCatchBlock.FilterBlock.EntrySequenceNumber,
                 filterControlState, filterState);
@@ -912,7 +913,12 @@ internal sealed partial class ExceptionFlowState : IControlState, ZalriLio.Excep
                         // throw catch all out now
                         while (output.TryBlockCatchPassControlState != null)
                         {
-                            output.TryBlockCatchPassStep(stateKeyString, output.TryBlockCatchPassControlState.FinallyBlock != null);
+                            ICodeBlock currentBlock = output.TryBlockCatchPassControlState;
+                            output.TryBlockCatchPassStep(stateKeyString, currentBlock.FinallyBlock != null);
+                            if (currentBlock == finallyBlock)
+                            {
+                                break;
+                            }
                         }
 
                         faultBlock.GetControlStateAfterExit(stateKeyString).ThrowException(unhandledException, true);
