@@ -115,7 +115,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
             if (!thisHasNext)
                 break;
             //as well as names, the param types must be compare too
-            if (!thisParam.Current.BaseType.Equals(compareParam.Current.BaseType))
+            if (thisParam.Current.BaseType == null ? compareParam.Current.BaseType != null : !thisParam.Current.BaseType.Equals(compareParam.Current.BaseType))
                 return false;
         }
 
@@ -152,7 +152,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
                 myOverrides = declaringType.Overrides();
 
             if ((cecilMethod.Overrides != null && cecilMethod.Overrides.Count > 0) || myOverrides != null) {
-                overrides = new List<IMethodReference>(cecilMethod.Overrides.Count);
+                List<IMethodReference> found = new List<IMethodReference>(cecilMethod.Overrides.Count);
                 // first just make sure that everything
                 // in the info is "understood"
                 // dare I say it... resolved
@@ -175,7 +175,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
                     if (overriddenMethod == null)
                         throw new MethodNotFoundException(ExceptionMessages.WarnBuilderPopulateMethod2);
 
-                    overrides.Add(overriddenMethod);
+                    found.Add(overriddenMethod);
                 }
                 // then reverse-look the graph, adding anything between this method and the
                 // overridden methods already grabbed above. e.g.
@@ -188,9 +188,10 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
                     MethodSignature sig = new MethodSignature(this);
                     IMethodReference derivedMethod;
                     if (myOverrides.TryGetValue(sig, out derivedMethod)) {
-                        overrides.Add(derivedMethod);
+                        found.Add(derivedMethod);
                     }
                 }
+                overrides = found;
             }
 
             // When neither source exists, the field stays null and the whole search runs again on
@@ -326,7 +327,8 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
         if (returns != null)
             code ^= returns.GetHashCode();
         foreach (IVariable param in Parameters) {
-            code ^= param.BaseType.GetHashCode();
+            if (param.BaseType != null)
+                code ^= param.BaseType.GetHashCode();
         }
 
         return hashCode = code;
