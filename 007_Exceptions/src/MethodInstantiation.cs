@@ -232,7 +232,7 @@ internal sealed class MethodInstantiation : IMethodReference, IMethodImplementat
                     {
                         IBindableType replacable = binding.Value as IBindableType;
                         if (replacable != null)
-                            rewrittenTypeBindings[binding.Key] = replacable.TypeByBindingParameters(typeInstance.Bindings);
+                            rewrittenTypeBindings[binding.Key] = replacable.TypeByBindingParameters(typeInstance.Bindings) ?? binding.Value;
                         else
                             rewrittenTypeBindings[binding.Key] = binding.Value;
 
