@@ -425,7 +425,7 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
   private void AnalysePoint(int sequenceNumber, AnalysisState value, ExceptionFlowState control, bool force)
   {
     this.m_currentSequenceNumber = sequenceNumber;
-    if (!m_infoAtPosition.TryGetValue(sequenceNumber, out SequenceState info))
+    if (!m_infoAtPosition.TryGetValue(sequenceNumber, out SequenceState info) || info.dataState == null)
     {
       info = m_infoAtPosition[sequenceNumber] = new SequenceState();
       info.dataState = value;
@@ -566,10 +566,10 @@ internal sealed partial class SequenceFlowAnalysis : IMethodAnalysisContext, IMe
 
     if (m_methodsToAnalyze == null)
     {
-      Initialise();
+      m_methodsToAnalyze = new Queue<PendingSequence>();
     }
 
-    SequenceState info = m_infoAtPosition[sequenceNumber];
+    m_infoAtPosition.TryGetValue(sequenceNumber, out SequenceState info);
     if (info == null)
     {
       return;
