@@ -189,8 +189,9 @@ internal sealed class SignatureItem : UserControl {
 	}
 
 	private void m_Panel_CheckChanged(object e, EventArgs s) {
-		if (m_Radio.Checked) {
-			checkEvent(this, null);
+		EventHandler handler = checkEvent;
+		if (m_Radio.Checked && handler != null) {
+			handler(this, null);
 		}
 	}
 
