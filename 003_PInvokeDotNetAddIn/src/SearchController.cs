@@ -67,6 +67,7 @@ internal sealed class SearchController
 				             	ex.StackTrace, "PInvoke.net",
 				                MessageBoxButtons.OK, MessageBoxIcon.Warning);
 			}
+			_pinvokeServiceIsReady.Set();
 		}
 	}
 	
@@ -211,6 +212,8 @@ internal sealed class SearchController
 					EventLog.WriteEntry("PInvoke.net", 
 					                    "Exception getting signatures: " + ex.Message + 
 					                    "\n\n" + ex.StackTrace, EventLogEntryType.Error);
+					MessageBox.Show(String.Format("There was a problem retrieving signatures:  {0}", ex.Message),
+					                "PInvoke.net", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
 				catch {
 					// The application that's embedding me may not have adequate permission to write
@@ -349,6 +352,7 @@ internal sealed class SearchController
 					RegistryKey zalrilioHklmKey = Registry.LocalMachine.OpenSubKey(@"Software\ZalriLio\pInvoke.net", false);
 					if (zalrilioHklmKey != null) {
 						_url = zalrilioHklmKey.GetValue("WebServiceURL", "http://www.pinvoke.net/pinvokeservice.asmx").ToString();
+						zalrilioHklmKey.Close();
 					}
 					else {
 						_url = "http://www.pinvoke.net/pinvokeservice.asmx";
