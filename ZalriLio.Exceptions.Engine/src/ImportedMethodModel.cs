@@ -115,7 +115,7 @@ internal class ImportedMethodModel : IMethodReference, IClassMethod, IDescribedO
             if (!thisHasNext)
                 break;
             //as well as names, the param types must be compare too
-            if (thisParam.Current.BaseType == null ? compareParam.Current.BaseType != null : !thisParam.Current.BaseType.Equals(compareParam.Current.BaseType))
+            if (!object.Equals(thisParam.Current.BaseType, compareParam.Current.BaseType))
                 return false;
         }
 
