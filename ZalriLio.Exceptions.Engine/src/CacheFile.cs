@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using ZalriLio.Exceptions;
 
@@ -206,10 +207,31 @@ internal sealed class CacheFile : IMatchStore, IDisposable
 		using (MemoryStream bytes = new MemoryStream(value))
 		{
 			BinaryFormatter deserialiser = new BinaryFormatter();
-			deserialised = deserialiser.Deserialize(bytes);
+			deserialiser.Binder = new HeaderBinder();
+			try
+			{
+				deserialised = deserialiser.Deserialize(bytes);
+			}
+			catch (SerializationException)
+			{
+				throw new InvalidOperationException(ZalriLio.Exceptions.Strings.ExceptionMessages.InvalidCacheFileFormat());
+			}
 		}
 		return deserialised;
 
+	}
+
+	/// <summary>Lets a header hold only the types that an assembly's signature and version are
+	/// written as: its name and the file's time.</summary>
+	private sealed class HeaderBinder : SerializationBinder
+	{
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName, false);
+			if (type != typeof(string) && type != typeof(DateTime))
+				throw new SerializationException(typeName);
+			return type;
+		}
 	}
 
 	private static void WriteUInt32(uint val, byte[] buffer, int offset)
