@@ -210,6 +210,7 @@ namespace PInvokeDotNetAddIn.Tests
 
 			tabs.TabPages.Clear();
 			Find<ComboBox>(form, "m_LanguageCombo").SelectedIndex = (int)Language.All;
+			Assert.True(Find<Control>(form, "m_SignaturePanel").Visible);
 			Pump(delegate { return tabs.TabPages.Count > 0; });
 			Assert.Equal("Signature 1 (C#)", tabs.TabPages[0].Text);
 			Assert.Equal("Signature 2 (VB)", tabs.TabPages[1].Text);

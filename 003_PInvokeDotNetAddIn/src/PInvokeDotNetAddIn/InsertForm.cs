@@ -615,7 +615,7 @@ namespace PInvokeDotNetAddIn {
 
         /// <summary>
         /// 0 is the start view and 4 a status message; any other state shows the chosen function's
-        /// summary and signatures (the language combo passes its index, and its list belongs to that view).
+        /// summary and signatures.
         /// </summary>
         internal void SetViewState(int state) {
             bool signatures = state != 0 && state != 4;
@@ -647,7 +647,7 @@ namespace PInvokeDotNetAddIn {
         #endregion
 
         private void m_LanguageCombo_SelectedIndexChanged(object e, EventArgs s) {
-			SetViewState(m_LanguageCombo.SelectedIndex);
+			SearchController.SetLanguage((Language)m_LanguageCombo.SelectedIndex);
 		}
 
         private void m_SearchButton_Click(object e, EventArgs s) {
