@@ -548,11 +548,9 @@ internal class PortableExecutable : AssemblyBase
 
   public override int GetHashCode()
   {
-    // Uses the same order of keys as Equals: full name first, then location, and 0 when neither is
-    // known.
-    string name = FullName;
-    if (name != null) return name.GetHashCode();
-    if (aLocation != null) return aLocation.GetHashCode();
+    // Equals matches full names, or locations where either full name is missing, so an object
+    // with both can equal one by name and another by location: no key is shared by all that are
+    // equal, and all hash alike.
     return 0;
   }
 
